@@ -1,0 +1,9 @@
+namespace Castle.Core
+{
+	public enum DependencyType
+	{
+		Service,
+		Parameter,
+		ServiceOverride
+	}
+}

@@ -1,0 +1,7 @@
+namespace Castle.Core
+{
+	public interface IRecyclable
+	{
+		void Recycle();
+	}
+}

@@ -1,0 +1,9 @@
+namespace Castle.Core
+{
+	using System;
+
+	public interface IServiceEnabledComponent
+	{
+		void Service(IServiceProvider provider);
+	}
+}

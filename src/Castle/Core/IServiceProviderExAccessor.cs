@@ -1,0 +1,7 @@
+namespace Castle.Core
+{
+	public interface IServiceProviderExAccessor
+	{
+		IServiceProviderEx ServiceProvider { get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace Castle.Core
+{
+	public interface IStartable
+	{
+		void Start();
+		void Stop();
+	}
+}

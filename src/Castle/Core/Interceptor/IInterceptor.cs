@@ -1,0 +1,7 @@
+namespace Castle.Core.Interceptor
+{
+	public interface IInterceptor
+	{
+		void Intercept(IInvocation invocation);
+	}
+}

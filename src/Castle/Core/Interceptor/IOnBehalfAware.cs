@@ -1,0 +1,7 @@
+namespace Castle.Core.Interceptor
+{
+	public interface IOnBehalfAware
+	{
+		void SetInterceptedComponentModel(ComponentModel target);
+	}
+}

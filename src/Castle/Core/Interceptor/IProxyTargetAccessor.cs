@@ -1,0 +1,8 @@
+namespace Castle.Core.Interceptor
+{
+	public interface IProxyTargetAccessor
+	{
+		object DynProxyGetTarget();
+		IInterceptor[] GetInterceptors();
+	}
+}

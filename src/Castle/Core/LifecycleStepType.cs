@@ -1,0 +1,8 @@
+namespace Castle.Core
+{
+	public enum LifecycleStepType
+	{
+		Commission,
+		Decommission
+	}
+}

@@ -1,0 +1,13 @@
+namespace Castle.Core
+{
+	public enum LifestyleType
+	{
+		Undefined,
+		Singleton,
+		Thread,
+		Transient,
+		Pooled,
+		Custom,
+		PerWebRequest
+	}
+}

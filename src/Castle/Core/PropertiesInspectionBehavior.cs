@@ -1,0 +1,10 @@
+namespace Castle.Core
+{
+	public enum PropertiesInspectionBehavior
+	{
+		Undefined,
+		None,
+		All,
+		DeclaredOnly,
+	}
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Data;
+using System.DirectoryServices;
+
+namespace MyLib
+{
+    public class ADUtil
+    {
+        public static DataTable GetUsers(string path, string userName, string password)
+        {
+            DirectoryEntry entry = new DirectoryEntry(path, userName, password);
+
+            DataTable dt = new DataTable();
+
+            DirectorySearcher searcher = new DirectorySearcher(entry);
+
+            searcher.Filter = "(objectClass=user)";
+
+            int i = 0;
+
+            foreach (SearchResult oUser in searcher.FindAll())
+            {
+                if (i == 0)
+                {
+                    foreach (String prop in entry.Properties.PropertyNames)
+                        dt.Columns.Add(prop);
+                }
+
+                i++;
+
+                DataRow dr = dt.NewRow();
+
+                DirectoryEntry enUser = oUser.GetDirectoryEntry();
+
+                foreach (DataColumn dc in dt.Columns)
+                    dr[dc] = ConvertUtil.ToString(enUser.Properties[dc.ColumnName][0]);
+
+                dt.Rows.Add(dr);
+            }
+
+            return dt;
+        }
+
+        public static bool TryAuthenticate(string path, string userName, string password)
+        {
+            bool flag = false;
+
+            try
+            {
+                DirectoryEntry authEntry = new DirectoryEntry(path, userName, password);
+                //Force authentication
+                //强制使用授权
+                authEntry.RefreshCache();
+
+                flag = true;
+            }
+            catch
+            {
+                //Failed...
+                flag = false;
+            }
+            return flag;
+        }
+    }
+}

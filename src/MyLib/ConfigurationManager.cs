@@ -1,0 +1,167 @@
+#region
+
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Configuration;
+
+#endregion
+
+namespace MyLib {
+  /// <summary>
+  ///  读取配置文件
+  /// </summary>
+  public static class ConfigurationManager {
+    #region 静态变量
+    static NameValueCollection _appSettings = new NameValueCollection();
+
+    static ConnectionStringSettingsCollection _conectionStrings = new ConnectionStringSettingsCollection();
+
+    static List<IConfiguration> _list = new List<IConfiguration>();
+
+    static Hashtable _sections = new Hashtable();
+
+    static bool _hasReset = false;
+
+    static object _lockobj = new object();
+
+    #endregion
+
+    #region 构造函数
+    /// <summary>
+    ///  初始化配置集合
+    /// </summary>
+    static ConfigurationManager() {
+
+      #region 设置应用程序配置文件为默认配置
+      // Source order decides precedence: the app config, then the external file, then the
+      // database. The first source to supply an app setting keeps it.
+      IConfiguration _configuration = new Configuration.AppConfiguration();
+
+      AddConfiguration(_configuration);
+      #endregion
+
+      #region 增加文件配置文件
+      string myconfig = System.Configuration.ConfigurationManager.AppSettings["FileConfig"];
+      // With no FileConfig key, a fixed default path is used. FileConfiguration skips it quietly
+      // if the file does not exist.
+      if (string.IsNullOrEmpty(myconfig)) {
+        myconfig = @"C:\App.config";
+      }
+      _configuration = new Configuration.FileConfiguration(myconfig);
+
+      AddConfiguration(_configuration);
+      #endregion
+
+      #region 添加数据库配置
+      string database = System.Configuration.ConfigurationManager.AppSettings["DatabaseConfig"];
+      if (!string.IsNullOrEmpty(database)) {
+        string connectionString = null;
+        // The database source is added only when DatabaseConfig names a connection string in the
+        // app config. An unknown name adds nothing.
+        if (System.Configuration.ConfigurationManager.ConnectionStrings[database] != null) {
+          connectionString = System.Configuration.ConfigurationManager.ConnectionStrings[database].ConnectionString;
+          string providerName = System.Configuration.ConfigurationManager.ConnectionStrings[database].ProviderName;
+          _configuration = new Configuration.DatabaseConfiguration(connectionString, providerName);
+          AddConfiguration(_configuration);
+        }
+      }
+      #endregion
+    }
+    #endregion
+
+    public static void AddConfiguration(IConfiguration configuration) {
+      // Sources are unique by Name, compared case-insensitively. A second file or database with
+      // the same name is silently dropped.
+      if (!_list.Exists(delegate(IConfiguration p) { return p.Name.ToUpper() == configuration.Name.ToUpper(); })) {
+        _list.Add(configuration);
+      }
+    }
+
+    /// <summary>
+    /// 重新加载系统配置结合
+    /// </summary>
+    public static void Reset() {
+      // Rebuilds into fresh collections, so values removed from a source vanish on reload. It also
+      // runs from the file watcher's thread.
+      ClearCache();
+      IEncrypt encrypt = ServiceContainer.Instance().GetService<IEncrypt>(new Configuration.DefaultEncrypt());
+      // 依次读取各配置源
+      foreach (IConfiguration root in _list) {
+        root.ReadConfig();
+        // 增加应用程序配置
+        foreach (string name in root.AppSettings.Keys) {
+          // Keeps only the first value seen for a key, so earlier sources override later ones.
+          if (_appSettings.GetValues(name) == null || _appSettings.GetValues(name).Length == 0) {
+            _appSettings.Add(name, encrypt.Decrypt(root.AppSettings[name]));
+          }
+        }
+        // 增加连接字符串配置
+        foreach (ConnectionStringSettings connection in root.ConnectionStrings) {
+          ConnectionStringSettings cs = new ConnectionStringSettings();
+          cs.ConnectionString = encrypt.Decrypt(connection.ConnectionString);
+          cs.Name = connection.Name;
+          cs.ProviderName = connection.ProviderName;
+          // Adding a name that is already present throws from ConnectionStringSettingsCollection,
+          // and that exception escapes Reset.
+          if (_conectionStrings[cs.Name] == null || !string.IsNullOrEmpty(_conectionStrings[cs.Name].ConnectionString)) {
+            _conectionStrings.Add(cs);
+          }
+        }
+      }
+      _hasReset = true;
+    }
+
+    private static void ClearCache() {
+      CacheUtil.ClearCache();
+      _appSettings = new NameValueCollection();
+      _conectionStrings = new ConnectionStringSettingsCollection();
+      _sections = new Hashtable();
+    }
+
+    #region 对外属性
+    public static NameValueCollection AppSettings {
+      get {
+        // The first read triggers the merge. Later reads return the cached result until Reset runs
+        // again.
+        if (!_hasReset) {
+          Reset();
+        }
+        return ConfigurationManager._appSettings;
+      }
+      set { ConfigurationManager._appSettings = value; }
+    }
+
+    public static ConnectionStringSettingsCollection ConnectionStrings {
+      get {
+        if (!_hasReset) {
+          Reset();
+        }
+        return ConfigurationManager._conectionStrings;
+      }
+      set { ConfigurationManager._conectionStrings = value; }
+    }
+    #endregion
+
+    /// <summary>
+    /// 获得指定配置段
+    /// </summary>
+    public static string GetSection(string sectionName) {
+      // Only section lookup is locked. Reset and the settings getters are not.
+      lock (_lockobj) {
+        string returnvalue = "";
+        // Each section is cached by name until the next Reset. Every source's XML is concatenated
+        // and wrapped in a single element, e.g. "<ibatis>...</ibatis>".
+        if (!_sections.ContainsKey(sectionName)) {
+          foreach (IConfiguration root in _list) {
+            returnvalue += root.GetSection(sectionName);
+          }
+          returnvalue = "<" + sectionName + ">" + returnvalue + "</" + sectionName + ">";
+          _sections.Add(sectionName, returnvalue);
+        }
+        return ConvertUtil.ToString(_sections[sectionName]);
+      }
+    }
+  }
+}
