@@ -9,7 +9,7 @@ using System.Web.UI.HtmlControls;
 using System.IO;
 using System.Xml.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using MyLib.Json;
+using Newtonsoft.Json;
 
 namespace MyLib
 {

@@ -4,6 +4,7 @@ using Castle.Core.Resource;
 using Castle.Windsor.Configuration.Interpreters;
 using Castle.Windsor;
 using Castle.Core;
+using Castle.MicroKernel.Registration;
 
 namespace MyLib 
 {
@@ -80,7 +81,7 @@ namespace MyLib
                 // components win, and a duplicate key is ignored without any error.
                 if (Resolve(key) == null)
                 {
-                    _childContainer.AddComponent(key, serviceType, classType);
+                    _childContainer.Register(Component.For(serviceType).ImplementedBy(classType).Named(key));
                 }
             }
         }
@@ -142,7 +143,7 @@ namespace MyLib
             object t = null;
             try
             {
-                t= _container.Resolve(id);
+                t= _container.Resolve<object>(id);
             }
             catch
             {
@@ -151,7 +152,7 @@ namespace MyLib
                     try
                     {
                         // The child is tried only when the parent throws.
-                        t = _childContainer.Resolve(id);
+                        t = _childContainer.Resolve<object>(id);
                     }
                     catch
                     {
@@ -176,10 +177,10 @@ namespace MyLib
             {
                 // The null check lets the child container serve types that the parent does not
                 // have.
-                t = _container.GetService<T>();
+                t = _container.Kernel.HasComponent(typeof(T)) ? _container.Resolve<T>() : null;
                 if (t == null && _childContainer != null)
                 {
-                    t = _childContainer.GetService<T>();   
+                    t = _childContainer.Kernel.HasComponent(typeof(T)) ? _childContainer.Resolve<T>() : null;   
                 }
             }
             else

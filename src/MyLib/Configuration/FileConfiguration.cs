@@ -16,7 +16,7 @@ namespace MyLib.Configuration {
     /// <summary>
     /// 配置文件
     /// </summary>
-    static Configuration _conf = null;
+    static System.Configuration.Configuration _conf = null;
 
     /// <summary>
     /// A single watcher shared by every instance. Watching a second file repoints it, so only the
