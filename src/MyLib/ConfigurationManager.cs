@@ -103,9 +103,8 @@ namespace MyLib {
           cs.ConnectionString = encrypt.Decrypt(connection.ConnectionString);
           cs.Name = connection.Name;
           cs.ProviderName = connection.ProviderName;
-          // Adding a name that is already present throws from ConnectionStringSettingsCollection,
-          // and that exception escapes Reset.
-          if (_conectionStrings[cs.Name] == null || !string.IsNullOrEmpty(_conectionStrings[cs.Name].ConnectionString)) {
+          // As with app settings, the first source to supply a name keeps it.
+          if (_conectionStrings[cs.Name] == null) {
             _conectionStrings.Add(cs);
           }
         }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Xml;
 using System.Collections.Specialized;
 using System.Configuration;
 
@@ -105,8 +106,15 @@ namespace MyLib.Configuration {
       if (_conf != null) {
         ConfigurationSection section = _conf.GetSection(sectionName);
         if (section != null) {
-          string s = section.SectionInformation.GetRawXml();
-          return s;
+          // Mono keeps no raw XML for a section handled by an IConfigurationSectionHandler, so the
+          // section is read from the file itself. Like the other sources, only its inner XML is
+          // handed on, for ConfigurationManager to wrap in one element.
+          XmlDocument xdoc = new XmlDocument();
+          xdoc.Load(_conf.FilePath);
+          XmlNode node = xdoc.DocumentElement.SelectSingleNode(sectionName);
+          if (node != null) {
+            return node.InnerXml;
+          }
         }
       }
       return null;
