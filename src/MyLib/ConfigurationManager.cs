@@ -86,10 +86,13 @@ namespace MyLib {
       // Rebuilds into fresh collections, so values removed from a source vanish on reload. It also
       // runs from the file watcher's thread.
       ClearCache();
-      IEncrypt encrypt = ServiceContainer.Instance().GetService<IEncrypt>(new Configuration.DefaultEncrypt());
       // 依次读取各配置源
+      // All sources are read before the container is built, so that it sees their current sections.
       foreach (IConfiguration root in _list) {
         root.ReadConfig();
+      }
+      IEncrypt encrypt = ServiceContainer.Instance().GetService<IEncrypt>(new Configuration.DefaultEncrypt());
+      foreach (IConfiguration root in _list) {
         // 增加应用程序配置
         foreach (string name in root.AppSettings.Keys) {
           // Keeps only the first value seen for a key, so earlier sources override later ones.
