@@ -141,15 +141,14 @@ namespace MyLib
         /// <returns>从URL返回的字符串</returns>
         public static System.String XmlHttpGet(System.String url, System.String paras)
         {
+            // A GET carries its data in the URL: paras is sent as the query string.
+            if (!string.IsNullOrEmpty(paras))
+            {
+                url += (url.Contains("?") ? "&" : "?") + paras;
+            }
             System.Net.HttpWebRequest myRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
             myRequest.Method = "GET";
             myRequest.ContentType = "text/xml; charset=utf-8";
-            byte[] b = System.Text.Encoding.UTF8.GetBytes(paras);
-            myRequest.ContentLength = b.Length;
-
-            System.IO.Stream ps = myRequest.GetRequestStream();
-            ps.Write(b, 0, b.Length);
-            ps.Close();
 
             System.Net.WebResponse aspxResponse = myRequest.GetResponse();
             System.IO.StreamReader asString = new System.IO.StreamReader(aspxResponse.GetResponseStream(), System.Text.Encoding.UTF8);

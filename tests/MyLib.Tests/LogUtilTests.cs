@@ -10,7 +10,7 @@ namespace MyLib.Tests
     /// <summary>The tests' config has no log4net section and no log4netFile, so the built-in configuration is used.</summary>
     public class LogUtilTests
     {
-        private static string Read(string name)
+        internal static string Read(string name)
         {
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log", name);
             using (StreamReader reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
