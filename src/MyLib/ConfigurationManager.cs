@@ -82,9 +82,11 @@ namespace MyLib {
     /// <summary>
     /// 重新加载系统配置结合
     /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public static void Reset() {
       // Rebuilds into fresh collections, so values removed from a source vanish on reload. It also
-      // runs from the file watcher's thread.
+      // runs from the file watcher's thread, which raises several events for one save: one reload
+      // runs at a time.
       ClearCache();
       // 依次读取各配置源
       // All sources are read before the container is built, so that it sees their current sections.
@@ -150,7 +152,7 @@ namespace MyLib {
     /// 获得指定配置段
     /// </summary>
     public static string GetSection(string sectionName) {
-      // Only section lookup is locked. Reset and the settings getters are not.
+      // Section lookup is locked, and Reset runs one at a time. The settings getters are not locked.
       lock (_lockobj) {
         string returnvalue = "";
         // Each section is cached by name until the next Reset. Every source's XML is concatenated

@@ -14,8 +14,10 @@ namespace MyLib.Tests
     {
         private const string Sections = "<configSections><section name=\"castle\" type=\"MyLib.IBatisSectionHandler, MyLib\" /></configSections>";
 
+        /// <summary>Lets a reload that the file watcher started finish (it reads the file), then writes the file.</summary>
         private static void WriteSecondConfig(string body)
         {
+            Thread.Sleep(1000);
             File.WriteAllText("Second.config", "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration>" + body + "</configuration>");
         }
 
