@@ -20,17 +20,18 @@ namespace MyLib
 
             foreach (SearchResult oUser in searcher.FindAll())
             {
+                DirectoryEntry enUser = oUser.GetDirectoryEntry();
+
+                // The columns are the attributes of the first user found.
                 if (i == 0)
                 {
-                    foreach (String prop in entry.Properties.PropertyNames)
+                    foreach (String prop in enUser.Properties.PropertyNames)
                         dt.Columns.Add(prop);
                 }
 
                 i++;
 
                 DataRow dr = dt.NewRow();
-
-                DirectoryEntry enUser = oUser.GetDirectoryEntry();
 
                 foreach (DataColumn dc in dt.Columns)
                     dr[dc] = ConvertUtil.ToString(enUser.Properties[dc.ColumnName][0]);
