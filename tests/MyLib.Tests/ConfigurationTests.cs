@@ -89,6 +89,18 @@ namespace MyLib.Tests
         }
 
         [Fact]
+        public void AddedSourcesTakePartAfterReset()
+        {
+            string connectionString = "Data Source=/tmp/mylib-extra.db";
+            DataAccess extra = TestDb.ConfigTables(new DataAccess(connectionString, "Mono.Data.Sqlite"));
+            extra.ExecuteNonQuery("INSERT INTO COM_APPSETTINGS (NAME, VALUE) VALUES (@Name, @Value)", "ExtraOnly", "from extra database");
+            ConfigurationManager.AddConfiguration(new MyLib.Configuration.DatabaseConfiguration(connectionString, "Mono.Data.Sqlite"));
+            Assert.Null(ConfigurationManager.AppSettings["ExtraOnly"]);
+            ConfigurationManager.Reset();
+            Assert.Equal("from extra database", ConfigurationManager.AppSettings["ExtraOnly"]);
+        }
+
+        [Fact]
         public void SectionHandlerHandsOnTheRawXml()
         {
             Assert.Equal("<ibatis><include uri=\"file://Maps/SqlMap.config\" /><include uri=\"assembly://MyLib.Tests/MyLib.Tests.Maps.Embedded.config\" /></ibatis>",

@@ -60,10 +60,14 @@ namespace MyLib.Tests
             return db;
         }
 
-        /// <summary>The configuration tables from the schema MyLib ships, empty.</summary>
+        /// <summary>The configuration tables from the schema MyLib ships, empty, in the default database.</summary>
         public static DataAccess ConfigTables()
         {
-            DataAccess db = DataAccess.Instance("default");
+            return ConfigTables(DataAccess.Instance("default"));
+        }
+
+        public static DataAccess ConfigTables(DataAccess db)
+        {
             foreach (string table in new[] { "COM_APPSETTINGS", "COM_CONNECTIONSTRINGS", "COM_SECTIONS" })
                 db.ExecuteNonQuery("DROP TABLE IF EXISTS " + table);
             foreach (string sql in File.ReadAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Configuration", "DatabaseConfiguration.sql")).Split(';'))
