@@ -2,7 +2,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 using Xunit;
 
 namespace MyLib.Tests
@@ -54,7 +54,7 @@ namespace MyLib.Tests
             {
                 listener.Prefixes.Add(prefix);
                 listener.Start();
-                Task server = Task.Run(() =>
+                Thread server = new Thread(() =>
                 {
                     for (int i = 0; i < 3; i++)
                     {
@@ -65,10 +65,11 @@ namespace MyLib.Tests
                         context.Response.Close();
                     }
                 });
+                server.Start();
                 Assert.Equal("GET /echo/?id=7 ", StringUtil.XmlHttpGet(prefix, "id=7"));
                 Assert.Equal("GET /echo/?a=1 ", StringUtil.XmlHttpGet(prefix + "?a=1", ""));
                 Assert.Equal("POST /echo/ <x>é</x>", StringUtil.XmlHttpPost(prefix, "<x>é</x>"));
-                Assert.True(server.Wait(5000));
+                Assert.True(server.Join(5000));
             }
         }
     }
