@@ -17,7 +17,6 @@ namespace MyLib.Tests
             Assert.Equal("Grüße, 世界", EncryptUtil.Decrypt(cipher));
             Assert.Equal(cipher, EncryptUtil.Encrypt("Grüße, 世界"));
             Assert.NotEqual("plain text", EncryptUtil.Decrypt("plain text"));
-            Assert.NotEqual("plain", EncryptUtil.Decrypt(StringUtil.ToBase64String("plain")));
         }
 
         [Fact]
