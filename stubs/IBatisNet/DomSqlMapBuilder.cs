@@ -58,8 +58,7 @@ namespace IBatisNet.DataMapper.Configuration
                 {
                     foreach (XmlElement element in map.GetElementsByTagName(kind))
                     {
-                        string id = element.GetAttribute("id");
-                        statements[id] = new MappedStatement(new Statement(id, ResolveType(element.GetAttribute("resultClass")), element.InnerText.Trim()));
+                        statements[element.GetAttribute("id")] = new MappedStatement(new Statement(ResolveType(element.GetAttribute("resultClass")), element.InnerText.Trim()));
                     }
                 }
             }

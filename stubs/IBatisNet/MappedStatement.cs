@@ -112,14 +112,11 @@ namespace IBatisNet.DataMapper.Configuration.Statements
 {
     public class Statement
     {
-        public Statement(string id, Type resultClass, string sqlText)
+        public Statement(Type resultClass, string sqlText)
         {
-            Id = id;
             ResultClass = resultClass;
             Sql = new InlineSql(sqlText);
         }
-
-        public string Id { get; private set; }
 
         /// <summary>Null when the statement names no resultClass.</summary>
         public Type ResultClass { get; private set; }
