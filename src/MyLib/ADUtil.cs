@@ -33,8 +33,9 @@ namespace MyLib
 
                 DataRow dr = dt.NewRow();
 
+                // A user who lacks one of the first user's attributes gets an empty cell.
                 foreach (DataColumn dc in dt.Columns)
-                    dr[dc] = ConvertUtil.ToString(enUser.Properties[dc.ColumnName][0]);
+                    dr[dc] = enUser.Properties[dc.ColumnName].Count > 0 ? ConvertUtil.ToString(enUser.Properties[dc.ColumnName][0]) : "";
 
                 dt.Rows.Add(dr);
             }

@@ -93,6 +93,9 @@ namespace MyLib {
       foreach (IConfiguration root in _list) {
         root.ReadConfig();
       }
+      // Set once the sources are read, so that the container's GetSection("castle") below does not
+      // start another Reset.
+      _hasReset = true;
       IEncrypt encrypt = ServiceContainer.Instance().GetService<IEncrypt>(new Configuration.DefaultEncrypt());
       foreach (IConfiguration root in _list) {
         // 增加应用程序配置
@@ -114,7 +117,6 @@ namespace MyLib {
           }
         }
       }
-      _hasReset = true;
     }
 
     private static void ClearCache() {
@@ -152,6 +154,10 @@ namespace MyLib {
     /// 获得指定配置段
     /// </summary>
     public static string GetSection(string sectionName) {
+      // As with the settings, the first call triggers the merge, so every source's part is read.
+      if (!_hasReset) {
+        Reset();
+      }
       // Section lookup is locked, and Reset runs one at a time. The settings getters are not locked.
       lock (_lockobj) {
         string returnvalue = "";

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MyLib.Tests
 {
-    /// <summary>Debian's slapd on 127.0.0.1 and a free port, from a private slapd.conf, with two users of AD's class user.</summary>
+    /// <summary>Debian's slapd on 127.0.0.1 and a free port, from a private slapd.conf, with two users of AD's class user, only the first with a mail.</summary>
     public sealed class SlapdFixture : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "mylib-slapd-" + Guid.NewGuid().ToString("N"));
@@ -25,9 +25,9 @@ namespace MyLib.Tests
                 + "database mdb\nsuffix \"dc=example,dc=com\"\nrootdn \"cn=admin,dc=example,dc=com\"\nrootpw secret\ndirectory " + _dir + "/db\n");
             string users = "dn: dc=example,dc=com\nobjectClass: dcObject\nobjectClass: organization\ndc: example\no: Example\n\n"
                 + "dn: ou=people,dc=example,dc=com\nobjectClass: organizationalUnit\nou: people\n\n";
-            foreach (string[] user in new[] { new[] { "ann", "Smith" }, new[] { "bob", "Jones" } })
+            foreach (string[] user in new[] { new[] { "ann", "Smith", "mail: ann@example.com\n" }, new[] { "bob", "Jones", "" } })
                 users += "dn: cn=" + user[0] + ",ou=people,dc=example,dc=com\nobjectClass: user\ncn: " + user[0] + "\nsn: " + user[1]
-                    + "\nuserPassword: " + user[0] + "pass\ninstanceType: 4\nobjectCategory: cn=Person,dc=example,dc=com\nnTSecurityDescriptor:: AQ==\n\n";
+                    + "\n" + user[2] + "userPassword: " + user[0] + "pass\ninstanceType: 4\nobjectCategory: cn=Person,dc=example,dc=com\nnTSecurityDescriptor:: AQ==\n\n";
             File.WriteAllText(Path.Combine(_dir, "users.ldif"), users);
             Run("/usr/sbin/slapadd", "-f " + _dir + "/slapd.conf -l " + _dir + "/users.ldif");
 
@@ -82,6 +82,7 @@ namespace MyLib.Tests
             Assert.False(users.Columns.Contains("ou"));
             Assert.Equal(new[] { "ann", "bob" }, new[] { users.Rows[0]["cn"], users.Rows[1]["cn"] });
             Assert.Equal("Jones", users.Rows[1]["sn"]);
+            Assert.Equal(new[] { "ann@example.com", "" }, new[] { users.Rows[0]["mail"], users.Rows[1]["mail"] });
         }
     }
 }

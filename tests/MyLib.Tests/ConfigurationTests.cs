@@ -89,6 +89,29 @@ namespace MyLib.Tests
         }
 
         [Fact]
+        public void AFirstCallToTheContainerServesTheSecondFilesComponents()
+        {
+            // The process's first call is spent, so a fresh domain with the tests' config makes it.
+            WriteSecondConfig(Sections + "<castle><components><component id=\"loud\" service=\"MyLib.Tests.IGreeter, MyLib.Tests\" type=\"MyLib.Tests.LoudGreeter, MyLib.Tests\" /></components></castle>");
+            AppDomain domain = AppDomain.CreateDomain("first call", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(GreetThroughTheContainer);
+                Assert.Equal("HELLO ANN", domain.GetData("greeting"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                ResetWithSecondConfig("<connectionStrings><clear /></connectionStrings>");
+            }
+        }
+
+        private static void GreetThroughTheContainer()
+        {
+            AppDomain.CurrentDomain.SetData("greeting", ServiceContainer.Instance().GetService<IGreeter>("loud").Greet("Ann"));
+        }
+
+        [Fact]
         public void AddedSourcesTakePartAfterReset()
         {
             string connectionString = "Data Source=/tmp/mylib-extra.db";
