@@ -35,7 +35,10 @@ namespace MyLib
 
                 // A user who lacks one of the first user's attributes gets an empty cell.
                 foreach (DataColumn dc in dt.Columns)
-                    dr[dc] = enUser.Properties[dc.ColumnName].Count > 0 ? ConvertUtil.ToString(enUser.Properties[dc.ColumnName][0]) : "";
+                {
+                    PropertyValueCollection values = enUser.Properties[dc.ColumnName];
+                    dr[dc] = values.Count > 0 ? ConvertUtil.ToString(values[0]) : "";
+                }
 
                 dt.Rows.Add(dr);
             }

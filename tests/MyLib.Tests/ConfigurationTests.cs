@@ -14,6 +14,9 @@ namespace MyLib.Tests
     {
         private const string Sections = "<configSections><section name=\"castle\" type=\"MyLib.IBatisSectionHandler, MyLib\" /></configSections>";
 
+        /// <summary>A castle section that only the second file holds.</summary>
+        private const string LoudCastle = "<castle><components><component id=\"loud\" service=\"MyLib.Tests.IGreeter, MyLib.Tests\" type=\"MyLib.Tests.LoudGreeter, MyLib.Tests\" /></components></castle>";
+
         /// <summary>Lets a reload that the file watcher started finish (it reads the file), then writes the file.</summary>
         private static void WriteSecondConfig(string body)
         {
@@ -43,7 +46,7 @@ namespace MyLib.Tests
             ResetWithSecondConfig(Sections + "<appSettings><add key=\"Shared\" value=\"from file\" /><add key=\"FileOnly\" value=\"from file\" />"
                 + "<add key=\"FileAndDb\" value=\"from file\" /></appSettings><connectionStrings><clear />"
                 + "<add name=\"default\" connectionString=\"Data Source=/tmp/other.db\" /><add name=\"fileDb\" connectionString=\"Data Source=/tmp/file.db\" /></connectionStrings>"
-                + "<castle><components><component id=\"loud\" service=\"MyLib.Tests.IGreeter, MyLib.Tests\" type=\"MyLib.Tests.LoudGreeter, MyLib.Tests\" /></components></castle>");
+                + LoudCastle);
             try
             {
                 Assert.Equal("from app config", ConfigurationManager.AppSettings["Shared"]);
@@ -92,7 +95,7 @@ namespace MyLib.Tests
         public void AFirstCallToTheContainerServesTheSecondFilesComponents()
         {
             // The process's first call is spent, so a fresh domain with the tests' config makes it.
-            WriteSecondConfig(Sections + "<castle><components><component id=\"loud\" service=\"MyLib.Tests.IGreeter, MyLib.Tests\" type=\"MyLib.Tests.LoudGreeter, MyLib.Tests\" /></components></castle>");
+            WriteSecondConfig(Sections + LoudCastle);
             AppDomain domain = AppDomain.CreateDomain("first call", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
