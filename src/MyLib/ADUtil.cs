@@ -18,7 +18,9 @@ namespace MyLib
 
             int i = 0;
 
-            foreach (SearchResult oUser in searcher.FindAll())
+            SearchResultCollection results = searcher.FindAll();
+
+            foreach (SearchResult oUser in results)
             {
                 DirectoryEntry enUser = oUser.GetDirectoryEntry();
 
@@ -43,6 +45,9 @@ namespace MyLib
                 dt.Rows.Add(dr);
             }
 
+            results.Dispose();
+            searcher.Dispose();
+            entry.Dispose();
             return dt;
         }
 
@@ -52,10 +57,12 @@ namespace MyLib
 
             try
             {
-                DirectoryEntry authEntry = new DirectoryEntry(path, userName, password);
-                //Force authentication
-                //强制使用授权
-                authEntry.RefreshCache();
+                using (DirectoryEntry authEntry = new DirectoryEntry(path, userName, password))
+                {
+                    //Force authentication
+                    //强制使用授权
+                    authEntry.RefreshCache();
+                }
 
                 flag = true;
             }

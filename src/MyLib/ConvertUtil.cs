@@ -961,35 +961,36 @@ namespace MyLib
             {
                 if (_DbTypeList == null)
                 {
-                    _DbTypeList = new List<DbTypeMapEntry>();
+                    // Filled before it is published, so another thread never sees a part of it.
+                    List<DbTypeMapEntry> list = new List<DbTypeMapEntry>();
                     DbTypeMapEntry a = new DbTypeMapEntry(typeof(Boolean), DbType.Boolean, SqlDbType.Bit);
-                    _DbTypeList.Add(a);
+                    list.Add(a);
                     a = new DbTypeMapEntry(typeof(Byte), DbType.Byte, SqlDbType.TinyInt);
-                    _DbTypeList.Add(a);
+                    list.Add(a);
                     // Byte arrays map to Image, so ToSqlDbType(typeof(byte[])) gives Image rather
                     // than VarBinary.
                     a = new DbTypeMapEntry(typeof(Byte[]), DbType.Binary, SqlDbType.Image);
-                    _DbTypeList.Add(a);
+                    list.Add(a);
                     a = new DbTypeMapEntry(typeof(DateTime), DbType.DateTime, SqlDbType.DateTime);
-                    _DbTypeList.Add(a);
+                    list.Add(a);
                     a = new DbTypeMapEntry(typeof(Decimal), DbType.Decimal, SqlDbType.Decimal);
-                    _DbTypeList.Add(a);
+                    list.Add(a);
                     a = new DbTypeMapEntry(typeof(Double), DbType.Double, SqlDbType.Float);
-                    _DbTypeList.Add(a);
+                    list.Add(a);
                     a = new DbTypeMapEntry(typeof(Guid), DbType.Guid, SqlDbType.UniqueIdentifier);
-                    _DbTypeList.Add(a);
+                    list.Add(a);
                     a = new DbTypeMapEntry(typeof(Int16), DbType.Int16, SqlDbType.SmallInt);
-                    _DbTypeList.Add(a);
+                    list.Add(a);
                     a = new DbTypeMapEntry(typeof(Int32), DbType.Int32, SqlDbType.Int);
-                    _DbTypeList.Add(a);
+                    list.Add(a);
                     a = new DbTypeMapEntry(typeof(Int64), DbType.Int64, SqlDbType.BigInt);
-                    _DbTypeList.Add(a);
+                    list.Add(a);
                     a = new DbTypeMapEntry(typeof(Object), DbType.Object, SqlDbType.Variant);
-                    _DbTypeList.Add(a);
+                    list.Add(a);
                     // Strings map to VarChar, the same mapping the lookup fallback uses.
                     a = new DbTypeMapEntry(typeof(String), DbType.String, SqlDbType.VarChar);
-                    _DbTypeList.Add(a);
-
+                    list.Add(a);
+                    _DbTypeList = list;
                 }
                 return _DbTypeList;
             }
@@ -1115,11 +1116,17 @@ namespace MyLib
         /// <returns></returns>
         public static Byte[] ToBytes(Stream stream)
         {
-            // The buffer is sized from Length, so the stream must support Length and Seek. One
-            // Read call fills it from the current position, and afterwards the position is reset
-            // to 0.
+            // The buffer is sized from Length, so the stream must support Length and Seek. It is
+            // filled from the start, as many reads as that takes, and afterwards the position is
+            // reset to 0.
             Byte[] result = new Byte[stream.Length];
-            stream.Read(result, 0, result.Length);
+            stream.Seek(0, SeekOrigin.Begin);
+            int read = 0;
+            int count;
+            while (read < result.Length && (count = stream.Read(result, read, result.Length - read)) > 0)
+            {
+                read += count;
+            }
             stream.Seek(0, SeekOrigin.Begin);
             return result;
         }

@@ -41,9 +41,10 @@ namespace MyLib
 
                 string[] items = to.Split(';');
 
+                // An empty entry, as a trailing separator leaves, is skipped.
                 for (int i = 0; i < items.Length; i++)
                 {
-                    message.To.Add(new MailAddress(items[i].Trim()));
+                    if (items[i].Trim() != "") message.To.Add(new MailAddress(items[i].Trim()));
                 }
 
                 if (!string.IsNullOrEmpty(cc))
@@ -52,7 +53,7 @@ namespace MyLib
 
                     for (int i = 0; i < items.Length; i++)
                     {
-                        message.CC.Add(new MailAddress(items[i].Trim()));
+                        if (items[i].Trim() != "") message.CC.Add(new MailAddress(items[i].Trim()));
                     }
                 }
 
@@ -83,12 +84,11 @@ namespace MyLib
 
                 try
                 {
-                    SmtpClient oSmtpClient = new SmtpClient();
-                    if (client != null)
+                    // A client passed in stays the caller's. One made here is disposed after the send.
+                    using (SmtpClient oSmtpClient = client == null ? new SmtpClient() : null)
                     {
-                        oSmtpClient = client;
+                        (oSmtpClient ?? client).Send(message);
                     }
-                    oSmtpClient.Send(message);
                 }
                 catch (Exception ex)
                 {

@@ -36,9 +36,9 @@ namespace MyLib
                 string str = System.Convert.ToBase64String(ms.ToArray());
                 return str;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                throw;
             }
         }
 
@@ -64,9 +64,9 @@ namespace MyLib
                 Encoding encoding = Encoding.UTF8;
                 return encoding.GetString(ms.ToArray());
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                throw;
             }
         }
     }

@@ -138,8 +138,10 @@ namespace MyLib
             }
 
             //取文件名与扩展名        
-            string time = DateTime.Now.ToString("yyyy-MM-dd-hhmmss");
-            string Extension = fileName.Substring(fileName.IndexOf("."));
+            // A unique part keeps uploads made at the same moment apart, and the saved file always
+            // ends in an Excel extension, whatever the uploaded name ends in.
+            string time = DateTime.Now.ToString("yyyy-MM-dd-hhmmss") + "-" + Guid.NewGuid().ToString("N");
+            string Extension = fileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? ".xlsx" : ".xls";
             //修改文件名
             string newFileName = "";
             newFileName = time + Extension;
@@ -158,8 +160,14 @@ namespace MyLib
             //保存文件
             fileUpload.SaveAs(targetPath);
 
-            dt = ExecuteDataTable(targetPath, columns);
-            File.Delete(targetPath);
+            try
+            {
+                dt = ExecuteDataTable(targetPath, columns);
+            }
+            finally
+            {
+                File.Delete(targetPath);
+            }
             return dt;
         }
 
@@ -263,7 +271,10 @@ namespace MyLib
             }
             finally
             {
-                conn.Close();
+                if (conn != null)
+                {
+                    conn.Close();
+                }
             }
 
             return ds;

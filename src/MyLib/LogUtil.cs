@@ -219,7 +219,8 @@ namespace MyLib
             // Used when there is no current HTTP request, for example in background threads or
             // non-web hosts.
             string name = "(null)";
-            if (System.Web.HttpContext.Current != null)
+            // Early in a request no user is set yet, which also gives "(null)".
+            if (System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.User != null)
             {
                 // The name comes from the request's identity. For an anonymous request the name
                 // may be empty, which gives " [] ".

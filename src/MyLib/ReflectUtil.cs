@@ -142,7 +142,8 @@ namespace MyLib
 
             try
             {
-                methodInfo = GetPublicMethodInfo(type, methodName);
+                // Throws when the name is overloaded, and then the values' types choose.
+                methodInfo = type.GetMethod(methodName);
             }
             catch
             {
@@ -318,7 +319,7 @@ namespace MyLib
                     && GetNullableGenericType(propertyInfo.PropertyType) != value.GetType()
                     )
                 {
-                    value = Convert.ChangeType(value, propertyInfo.PropertyType);
+                    value = Convert.ChangeType(value, GetNullableGenericType(propertyInfo.PropertyType));
                 }
             }
             catch { }

@@ -153,9 +153,15 @@ namespace MyLib
             System.Net.WebResponse aspxResponse = myRequest.GetResponse();
             System.IO.StreamReader asString = new System.IO.StreamReader(aspxResponse.GetResponseStream(), System.Text.Encoding.UTF8);
 
-            System.String value = asString.ReadToEnd();
-            asString.Close();
-            return value;
+            // Closing the reader closes the response, also when the read fails.
+            try
+            {
+                return asString.ReadToEnd();
+            }
+            finally
+            {
+                asString.Close();
+            }
         }
 
         /// <summary>
@@ -179,9 +185,15 @@ namespace MyLib
             System.Net.WebResponse aspxResponse = myRequest.GetResponse();
             System.IO.StreamReader asString = new System.IO.StreamReader(aspxResponse.GetResponseStream(), System.Text.Encoding.UTF8);
 
-            System.String value = asString.ReadToEnd();
-            asString.Close();
-            return value;
+            // Closing the reader closes the response, also when the read fails.
+            try
+            {
+                return asString.ReadToEnd();
+            }
+            finally
+            {
+                asString.Close();
+            }
         }
     }
 }

@@ -99,6 +99,16 @@ namespace MyLib.Tests
             Stream stream = ConvertUtil.ToStream(new byte[] { 1, 2, 3 });
             Assert.Equal(new byte[] { 1, 2, 3 }, ConvertUtil.ToBytes(stream));
             Assert.Equal(0, stream.Position);
+            Assert.Equal(new byte[] { 1, 2, 3 }, ConvertUtil.ToBytes(new MemoryStream(new byte[] { 1, 2, 3 }) { Position = 2 }));
+            Assert.Equal(new byte[] { 1, 2, 3 }, ConvertUtil.ToBytes(new TrickleStream(new byte[] { 1, 2, 3 })));
         }
+    }
+
+    /// <summary>A stream whose reads return one byte at a time, as file and network streams may.</summary>
+    internal class TrickleStream : MemoryStream
+    {
+        public TrickleStream(byte[] bytes) : base(bytes) { }
+
+        public override int Read(byte[] buffer, int offset, int count) { return base.Read(buffer, offset, Math.Min(count, 1)); }
     }
 }

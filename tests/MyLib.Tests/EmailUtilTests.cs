@@ -76,7 +76,7 @@ namespace MyLib.Tests
 
             using (SmtpReceiver receiver = new SmtpReceiver())
             {
-                Assert.True(EmailUtil.SendMail("a@example.com", "Plain", "body"));
+                Assert.True(EmailUtil.SendMail("a@example.com;", "Plain", "body"));
                 receiver.Wait();
                 Assert.Equal(new[] { "<a@example.com>" }, receiver.Recipients);
             }

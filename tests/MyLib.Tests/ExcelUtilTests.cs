@@ -6,6 +6,8 @@ using System.Text;
 using System.Threading;
 using System.Web;
 using System.Web.Hosting;
+using System.Web.UI;
+using System.Web.UI.WebControls;
 using Xunit;
 
 namespace MyLib.Tests
@@ -29,6 +31,24 @@ namespace MyLib.Tests
         }
     }
 
+    /// <summary>Reads the posted file "book" through ExcelUtil and writes the type of any failure.</summary>
+    public class UploadPage : Page
+    {
+        protected override void OnLoad(EventArgs e)
+        {
+            FileUpload book = new FileUpload { ID = "book", Visible = false };
+            Controls.Add(book);
+            try
+            {
+                ExcelUtil.ExecuteDataTable(book);
+            }
+            catch (Exception ex)
+            {
+                Response.Write(ex.GetType().Name);
+            }
+        }
+    }
+
     [Serializable]
     public class RecordedResponse
     {
@@ -46,7 +66,27 @@ namespace MyLib.Tests
             public readonly MemoryStream Body = new MemoryStream();
             public readonly ManualResetEvent Ended = new ManualResetEvent(false);
 
-            public RecordingRequest(string page, string query) : base(page, query, new StringWriter()) { }
+            private readonly string _contentType;
+            private readonly byte[] _body;
+
+            public RecordingRequest(string page, string query, string contentType, byte[] body) : base(page, query, new StringWriter())
+            {
+                _contentType = contentType;
+                _body = body;
+            }
+
+            public override string GetHttpVerbName() { return _body == null ? "GET" : "POST"; }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (_body != null && index == HeaderContentType) return _contentType;
+                if (_body != null && index == HeaderContentLength) return _body.Length.ToString();
+                return base.GetKnownRequestHeader(index);
+            }
+
+            public override byte[] GetPreloadedEntityBody() { return _body; }
+
+            public override bool IsEntireEntityBodyIsPreloaded() { return _body != null; }
 
             public override void SendStatus(int statusCode, string statusDescription) { Response.Status = statusCode; }
 
@@ -61,7 +101,12 @@ namespace MyLib.Tests
 
         public RecordedResponse Get(string page, string query)
         {
-            RecordingRequest request = new RecordingRequest(page, query);
+            return Send(page, query, null, null);
+        }
+
+        public RecordedResponse Send(string page, string query, string contentType, byte[] body)
+        {
+            RecordingRequest request = new RecordingRequest(page, query, contentType, body);
             HttpRuntime.ProcessRequest(request);
             Assert.True(request.Ended.WaitOne(30000));
             request.Response.Body = request.Body.ToArray();
@@ -73,16 +118,23 @@ namespace MyLib.Tests
     {
         private static RecordedResponse[] Get(params string[] queries)
         {
-            string site = Path.Combine(Path.GetTempPath(), "mylib-site-" + Guid.NewGuid().ToString("N"));
+            string site;
+            ExportHost host = CreateHost(out site);
+            return Array.ConvertAll(queries, query => host.Get("export.axd", query));
+        }
+
+        private static ExportHost CreateHost(out string site)
+        {
+            site = Path.Combine(Path.GetTempPath(), "mylib-site-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(site, "bin"));
             Directory.CreateDirectory(Path.Combine(site, "tmp"));
             foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
                 File.Copy(dll, Path.Combine(site, "bin", Path.GetFileName(dll)));
             File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><system.web><httpHandlers>"
-                + "<add verb=\"*\" path=\"export.axd\" type=\"MyLib.Tests.ExportHandler, MyLib.Tests\" /></httpHandlers></system.web></configuration>");
+                + "<add verb=\"*\" path=\"export.axd\" type=\"MyLib.Tests.ExportHandler, MyLib.Tests\" />"
+                + "<add verb=\"*\" path=\"upload.axd\" type=\"MyLib.Tests.UploadPage, MyLib.Tests\" /></httpHandlers></system.web></configuration>");
             Environment.SetEnvironmentVariable("TMPDIR", Path.Combine(site, "tmp"));
-            ExportHost host = (ExportHost)ApplicationHost.CreateApplicationHost(typeof(ExportHost), "/", site);
-            return Array.ConvertAll(queries, query => host.Get("export.axd", query));
+            return (ExportHost)ApplicationHost.CreateApplicationHost(typeof(ExportHost), "/", site);
         }
 
         [Fact]
@@ -108,6 +160,21 @@ namespace MyLib.Tests
             Assert.Contains(">Name<", generated);
             Assert.Contains(">张三<", generated);
             Assert.Contains(">2<", generated);
+        }
+
+        [Fact]
+        public void RemovesAnUploadThatCannotBeRead()
+        {
+            string site;
+            ExportHost host = CreateHost(out site);
+            // __EVENTTARGET makes the request a postback, which the page needs to hand on the file.
+            string body = "--b\r\nContent-Disposition: form-data; name=\"__EVENTTARGET\"\r\n\r\n\r\n"
+                + "--b\r\nContent-Disposition: form-data; name=\"book\"; filename=\"people.aspx\"\r\n"
+                + "Content-Type: application/octet-stream\r\n\r\nId,Name\r\n--b--\r\n";
+            RecordedResponse response = host.Send("upload.axd", "", "multipart/form-data; boundary=b", Encoding.ASCII.GetBytes(body));
+            // Reading goes through the OLE DB driver, which Mono lacks.
+            Assert.Equal("NotImplementedException", Encoding.UTF8.GetString(response.Body));
+            Assert.Empty(Directory.GetFiles(Path.Combine(site, "File")));
         }
     }
 }

@@ -75,5 +75,30 @@ namespace MyLib.Tests
                 hierarchy.Root.RemoveAppender(memory);
             }
         }
+
+        [Fact]
+        public void LogsInARequestBeforeItsUserIsSet()
+        {
+            // A fresh domain, so that this one's System.Web keeps no request.
+            AppDomain domain = AppDomain.CreateDomain("request", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(LogInARequestWithNoUser);
+                Assert.Equal(" [(null)] early", domain.GetData("message"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void LogInARequestWithNoUser()
+        {
+            MemoryAppender memory = new MemoryAppender();
+            ((Hierarchy)LogUtil.InnerLog.Logger.Repository).Root.AddAppender(memory);
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://localhost/", ""), new System.Web.HttpResponse(TextWriter.Null));
+            LogUtil.Warn("audit", "early");
+            AppDomain.CurrentDomain.SetData("message", memory.GetEvents()[0].RenderedMessage);
+        }
     }
 }

@@ -51,11 +51,14 @@ namespace MyLib.Tests
             Person person = new Person { Name = "Ann" };
             Assert.Equal("Ann greets Bob", ReflectUtil.InvokeMethod(person, ReflectUtil.GetPublicMethodInfo(typeof(Person), "Greet"), "Bob"));
             Assert.NotNull(ReflectUtil.GetPublicMethodInfo(typeof(Person), "Greet", new[] { typeof(string) }));
+            Assert.Equal(typeof(double), ReflectUtil.GetPublicMethodInfo(typeof(Math), "Abs", -2.5).GetParameters()[0].ParameterType);
             Assert.Null(ReflectUtil.GetPublicMethodInfo(typeof(Person), "Missing"));
             Assert.Equal("hidden", ReflectUtil.GetPrivateMethodInfo(typeof(Person), "Whisper").Invoke(person, null));
 
             ReflectUtil.SetPublicPropertyValue(person, "Id", "12");
             Assert.Equal(12, ReflectUtil.GetPublicPropertyValue(person, "Id"));
+            ReflectUtil.SetPublicPropertyValue(person, "Score", "2.5");
+            Assert.Equal(2.5m, person.Score);
             Assert.Null(ReflectUtil.GetPublicPropertyValue(person, "Missing"));
             ReflectUtil.SetPrivatePropertyValue(person, "Age", 40L);
             Assert.Equal(40, ReflectUtil.GetPrivatePropertyValue(person, "Age"));

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -16,7 +17,7 @@ namespace MyLib.Tests
             Assert.NotEqual("Grüße, 世界", cipher);
             Assert.Equal("Grüße, 世界", EncryptUtil.Decrypt(cipher));
             Assert.Equal(cipher, EncryptUtil.Encrypt("Grüße, 世界"));
-            Assert.NotEqual("plain text", EncryptUtil.Decrypt("plain text"));
+            Assert.Throws<FormatException>(() => EncryptUtil.Decrypt("plain text"));
         }
 
         [Fact]
