@@ -24,6 +24,8 @@ namespace MyLib {
 
     static bool _hasReset = false;
 
+    static bool _hasRead = false;
+
     static object _lockobj = new object();
 
     #endregion
@@ -84,10 +86,13 @@ namespace MyLib {
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public static void Reset() {
-      // Rebuilds into fresh collections, so values removed from a source vanish on reload. It also
-      // runs from the file watcher's thread, which raises several events for one save: one reload
-      // runs at a time.
+      // Rebuilds into fresh collections, so values removed from a source vanish on reload. They are
+      // filled first and then published, so readers on other threads see the old or the new values,
+      // never a part. It also runs from the file watcher's thread, which raises several events for
+      // one save: one reload runs at a time.
       ClearCache();
+      NameValueCollection appSettings = new NameValueCollection();
+      ConnectionStringSettingsCollection conectionStrings = new ConnectionStringSettingsCollection();
       // 依次读取各配置源
       // All sources are read before the container is built, so that it sees their current sections.
       foreach (IConfiguration root in _list) {
@@ -95,14 +100,14 @@ namespace MyLib {
       }
       // Set once the sources are read, so that the container's GetSection("castle") below does not
       // start another Reset.
-      _hasReset = true;
+      _hasRead = true;
       IEncrypt encrypt = ServiceContainer.Instance().GetService<IEncrypt>(new Configuration.DefaultEncrypt());
       foreach (IConfiguration root in _list) {
         // 增加应用程序配置
         foreach (string name in root.AppSettings.Keys) {
           // Keeps only the first value seen for a key, so earlier sources override later ones.
-          if (_appSettings.GetValues(name) == null || _appSettings.GetValues(name).Length == 0) {
-            _appSettings.Add(name, encrypt.Decrypt(root.AppSettings[name]));
+          if (appSettings.GetValues(name) == null || appSettings.GetValues(name).Length == 0) {
+            appSettings.Add(name, encrypt.Decrypt(root.AppSettings[name]));
           }
         }
         // 增加连接字符串配置
@@ -112,17 +117,20 @@ namespace MyLib {
           cs.Name = connection.Name;
           cs.ProviderName = connection.ProviderName;
           // As with app settings, the first source to supply a name keeps it.
-          if (_conectionStrings[cs.Name] == null) {
-            _conectionStrings.Add(cs);
+          if (conectionStrings[cs.Name] == null) {
+            conectionStrings.Add(cs);
           }
         }
       }
+      _appSettings = appSettings;
+      _conectionStrings = conectionStrings;
+      // Set once the settings are published: a first read on another thread until then waits for
+      // this reload.
+      _hasReset = true;
     }
 
     private static void ClearCache() {
       CacheUtil.ClearCache();
-      _appSettings = new NameValueCollection();
-      _conectionStrings = new ConnectionStringSettingsCollection();
       _sections = new Hashtable();
     }
 
@@ -155,7 +163,7 @@ namespace MyLib {
     /// </summary>
     public static string GetSection(string sectionName) {
       // As with the settings, the first call triggers the merge, so every source's part is read.
-      if (!_hasReset) {
+      if (!_hasRead) {
         Reset();
       }
       // Section lookup is locked, and Reset runs one at a time. The settings getters are not locked.

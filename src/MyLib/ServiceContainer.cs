@@ -77,9 +77,10 @@ namespace MyLib
             //容器中没有用户自己设置的service
             if (_childContainer != null)
             {
-                // A key that already resolves in either container is not added again. Configured
-                // components win, and a duplicate key is ignored without any error.
-                if (Resolve(key) == null)
+                // A key that either container already holds is not added again. Configured
+                // components win, and a duplicate key is ignored without any error. The child's
+                // kernel also looks in its parent, and no instance is made to find out.
+                if (!_childContainer.Kernel.HasComponent(key))
                 {
                     _childContainer.Register(Component.For(serviceType).ImplementedBy(classType).Named(key));
                 }

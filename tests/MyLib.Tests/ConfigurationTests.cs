@@ -64,6 +64,7 @@ namespace MyLib.Tests
                 db.ExecuteNonQuery(insert, "castle", string.Format(component, "encrypt", "MyLib.IEncrypt, MyLib", "MyLib.Tests.Base64Encrypt, MyLib.Tests"), "1");
                 db.ExecuteNonQuery(insert, "castle", string.Format(component, "off", "MyLib.Tests.IGreeter, MyLib.Tests", "MyLib.Tests.LoudGreeter, MyLib.Tests"), "0");
                 db.ExecuteNonQuery(insert, "castle", string.Format(component, "gone", "MyLib.Tests.IGreeter, MyLib.Tests", "MyLib.Tests.Missing, MyLib.Tests"), "1");
+                db.ExecuteNonQuery(insert, "castle", "<components><component id=\"plain\" type=\"MyLib.Tests.LoudGreeter, MyLib.Tests\" /></components>", "1");
                 ConfigurationManager.Reset();
                 Assert.Equal("secret", ConfigurationManager.AppSettings["DbOnly"]);
                 string castle = ConfigurationManager.GetSection("castle");
@@ -71,6 +72,7 @@ namespace MyLib.Tests
                 Assert.Contains("\"greeter\"", castle);
                 Assert.Contains("\"loud\"", castle);
                 Assert.Contains("\"encrypt\"", castle);
+                Assert.Contains("\"plain\"", castle);
                 Assert.DoesNotContain("\"off\"", castle);
                 Assert.DoesNotContain("\"gone\"", castle);
                 Assert.Equal("Hello Ann", ServiceContainer.Instance().GetService<IGreeter>().Greet("Ann"));

@@ -71,9 +71,8 @@ namespace MyLib.Configuration {
           cs.ConnectionString = ConvertUtil.ToString(row["CONNECTIONSTRING"]);
           cs.Name = ConvertUtil.ToString(row["NAME"]);
           cs.ProviderName = ConvertUtil.ToString(row["PROVIDERNAME"]);
-          // A repeated name with a non-empty connection string throws. The catch then drops that
-          // row and all remaining rows.
-          if (_conectionStrings[cs.Name] == null || !string.IsNullOrEmpty(_conectionStrings[cs.Name].ConnectionString)) {
+          // Duplicate NAME rows keep the first one returned.
+          if (_conectionStrings[cs.Name] == null) {
             _conectionStrings.Add(cs);
           }
         }
@@ -111,14 +110,14 @@ namespace MyLib.Configuration {
         foreach (DataRow row in table.Rows) {
           string xml = ConvertUtil.ToString(row["INNERXML"]);
           // A castle row is skipped when its first component's service or type cannot be resolved
-          // in the current process.
+          // in the current process. A component without a service serves its own type.
           if (sectionName.ToLower() == "castle") {
             XmlDocument xdoc = new XmlDocument();
             xdoc.LoadXml(xml);
             XmlNode xnode = xdoc.SelectSingleNode("//component");
             if (xnode != null) {
               Type typeService;
-              typeService = Type.GetType(xnode.Attributes["service"].InnerText);
+              typeService = Type.GetType((xnode.Attributes["service"] ?? xnode.Attributes["type"]).InnerText);
               if (typeService == null)
                 continue;
               typeService = Type.GetType(xnode.Attributes["type"].InnerText);

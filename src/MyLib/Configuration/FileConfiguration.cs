@@ -77,10 +77,16 @@ namespace MyLib.Configuration {
 
     /// <summary>
     /// Any write to the file reloads all sources. One save can raise several events, which causes
-    /// several reloads.
+    /// several reloads. A reload that fails, say on a file still being written, is logged: nothing
+    /// else on this thread would catch it, and the next event reloads again.
     /// </summary>
     void _watcher_Changed(object sender, FileSystemEventArgs e) {
-      ConfigurationManager.Reset();
+      try {
+        ConfigurationManager.Reset();
+      }
+      catch (Exception ex) {
+        LogUtil.Error(ex);
+      }
     }
 
     public NameValueCollection AppSettings {
