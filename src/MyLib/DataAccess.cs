@@ -79,9 +79,10 @@ namespace MyLib
                 {
                     sqlMapper.SessionStore = new IBatisNet.DataMapper.SessionStore.WebSessionStore(sqlMapper.Id);
                 }
-                // A reused mapper may still hold a session left open in this store. That
-                // connection is closed before the new instance uses it.
-                if (sqlMapper.LocalSession != null)
+                // A reused mapper may still hold a session left in this store. One whose connection
+                // is no longer open is closed before the new instance uses it. An open one belongs to
+                // work still going on in this request or thread, which the new instance joins.
+                if (sqlMapper.LocalSession != null && sqlMapper.LocalSession.Connection.State != ConnectionState.Open)
                 {
                     sqlMapper.CloseConnection();
                 }
@@ -97,10 +98,14 @@ namespace MyLib
                 {
                     sqlMapper.SessionStore = new IBatisNet.DataMapper.SessionStore.WebSessionStore(sqlMapper.Id);
                 }
-                // Checked again before adding, because Hashtable.Add throws on a duplicate key.
-                if (!_table.ContainsKey(mapID))
+                // Checked again before adding, because Hashtable.Add throws on a duplicate key. The
+                // lock keeps two first constructions from adding at once.
+                lock (_table.SyncRoot)
                 {
-                    _table.Add(mapID, sqlMapper);
+                    if (!_table.ContainsKey(mapID))
+                    {
+                        _table.Add(mapID, sqlMapper);
+                    }
                 }
             }
             _key = mapID;
@@ -274,6 +279,7 @@ namespace MyLib
         /// </summary>
         public DataSet GetDataSet(string statementName, object paramObject)
         {
+            bool isSessionLocal = false;
             try
             {
                 DataSet ds = new DataSet();
@@ -281,10 +287,11 @@ namespace MyLib
                 IBatisNet.DataMapper.ISqlMapper sqlMapper = this.SqlMapper;
                 IBatisNet.DataMapper.MappedStatements.IMappedStatement mappedStatement = sqlMapper.GetMappedStatement(statementName);
                 // The local session is needed below to create the scope, the command and the
-                // adapter. One is opened if none has started, and it is not closed here.
+                // adapter. One is opened if none has started, and closed again at the end.
                 if (!sqlMapper.IsSessionStarted)
                 {
                     sqlMapper.OpenConnection();
+                    isSessionLocal = true;
                 }
 
                 IBatisNet.DataMapper.Scope.RequestScope scope = mappedStatement.Statement.Sql.GetRequestScope(mappedStatement, paramObject, sqlMapper.LocalSession);
@@ -334,22 +341,34 @@ namespace MyLib
                 LogUtil.Error(ex);
                 throw new AppException("ELIBA009", "Error executing query '{0}' for DataSet.  Cause: {1}", ex, statementName, ex.Message);
             }
+            finally
+            {
+                if (isSessionLocal)
+                {
+                    this.SqlMapper.CloseConnection();
+                }
+            }
         }
 
         /// <summary>
         /// Returns the prepared SQL text without running it. It opens a session when none is
-        /// started and leaves that session open.
+        /// started and closes that session again.
         /// </summary>
         public string GetSqlString(string statementName, object paramObject)
         {
             IBatisNet.DataMapper.ISqlMapper sqlMapper = this.SqlMapper;
             IBatisNet.DataMapper.MappedStatements.IMappedStatement mappedStatement = sqlMapper.GetMappedStatement(statementName);
-            if (!sqlMapper.IsSessionStarted)
+            bool isSessionLocal = !sqlMapper.IsSessionStarted;
+            if (isSessionLocal)
             {
                 sqlMapper.OpenConnection();
             }
 
             IBatisNet.DataMapper.Scope.RequestScope scope = mappedStatement.Statement.Sql.GetRequestScope(mappedStatement, paramObject, sqlMapper.LocalSession);
+            if (isSessionLocal)
+            {
+                sqlMapper.CloseConnection();
+            }
             return scope.PreparedStatement.PreparedSql;
         }
 
@@ -582,8 +601,7 @@ namespace MyLib
         {
             string sql = "";
             StringBuilder sb = new StringBuilder();
-            // The id parameter is not added separately. It must be among the non-InsertOnly fields
-            // so that "@id" in the WHERE clause gets a value.
+            // The id field gives "@id" in the WHERE clause its value, also when it is InsertOnly.
             sql = "UPDATE {0} SET {1} WHERE " + destinationIdField + "=@" + destinationIdField;
 
 
@@ -594,10 +612,11 @@ namespace MyLib
             DbCommand cmd = CreateCommand();
             foreach (MappingField mf in fields)
             {
-                // InsertOnly fields are left out of both the SET list and the parameters.
-                if (!mf.InsertOnly)
+                // InsertOnly fields are left out of the SET list, and out of the parameters unless
+                // one is the id field.
+                if (!mf.InsertOnly || StringUtil.AreEquals(mf.DestinationField, destinationIdField))
                 {
-                    sb.AppendFormat(" {0} = @{0},", mf.DestinationField);
+                    if (!mf.InsertOnly) sb.AppendFormat(" {0} = @{0},", mf.DestinationField);
 
                     if (mf.Value != null)
                     {

@@ -71,6 +71,13 @@ namespace MyLib.Tests
                 scoped.ExecuteNonQuery("DELETE FROM Person");
             }
             Assert.Equal(2L, DataAccess.Instance().ExecuteScalar("SELECT COUNT(*) FROM Person"));
+
+            // A second instance on the same thread joins the open transaction.
+            db.BeginTransaction();
+            db.ExecuteNonQuery("DELETE FROM Person WHERE Id = @Id", 2);
+            Assert.Equal(1L, DataAccess.Instance().ExecuteScalar("SELECT COUNT(*) FROM Person"));
+            db.CommitTransaction();
+            Assert.Equal(1L, DataAccess.Instance().ExecuteScalar("SELECT COUNT(*) FROM Person"));
         }
 
         [Fact]

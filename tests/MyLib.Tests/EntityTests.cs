@@ -46,7 +46,7 @@ namespace MyLib.Tests
         {
             DataAccess db = TestDb.People();
             MappingEntity eve = new MappingEntity();
-            eve.Add(new MappingField("Id", DbType.Int32, 5));
+            eve.Add(new MappingField("Id", DbType.Int32, 5, true));
             eve.Add(new MappingField("Name", DbType.String, "Eve"));
             eve.Add(new MappingField("Born", DbType.DateTime, new DateTime(1990, 1, 1), true));
             Assert.Equal(-1, db.SaveEntity("Person", "Id", eve, null));

@@ -29,6 +29,7 @@ namespace MyLib.Tests
 
             DataSet ds = db.GetDataSet("PeopleAsMaps", new Hashtable { { "pattern", "%an%" } });
             Assert.Equal(new object[] { "Ann", "Daniel" }, new[] { ds.Tables[0].Rows[0]["Name"], ds.Tables[0].Rows[1]["Name"] });
+            Assert.False(db.SqlMapper.IsSessionStarted);
             Assert.Equal("SELECT Id, Name, Score, Born FROM Person WHERE Id = @value", db.GetSqlString("GetPerson", 4));
 
             Assert.Equal(1, db.Delete("DeletePerson", 4));

@@ -225,7 +225,7 @@ namespace MyLib.Data {
     public void AddParameterCollection(DbCommand cmd, DbParameterCollection dbParameterCollection) {
       if (cmd != null) {
         foreach (DbParameter dp in dbParameterCollection) {
-          dp.ParameterName = dp.ParameterName.Replace("@", _parameterPrefix);
+          dp.ParameterName = dp.ParameterName.Replace("@", ParameterPrefix);
           if (dp.Value == null) {
             dp.Value = DBNull.Value;
           }
@@ -241,7 +241,7 @@ namespace MyLib.Data {
       if (cmd != null) {
         DbParameter dbParameter = cmd.CreateParameter();
         dbParameter.DbType = dbType;
-        dbParameter.ParameterName = parameterName.Replace("@", _parameterPrefix);
+        dbParameter.ParameterName = parameterName.Replace("@", ParameterPrefix);
         dbParameter.Value = value;
         if (dbParameter.Value == null) {
           dbParameter.Value = DBNull.Value;
@@ -304,7 +304,7 @@ namespace MyLib.Data {
       if (cmd != null) {
         DbParameter dbParameter = cmd.CreateParameter();
         dbParameter.DbType = dbType;
-        dbParameter.ParameterName = parameterName.Replace("@", _parameterPrefix);
+        dbParameter.ParameterName = parameterName.Replace("@", ParameterPrefix);
         dbParameter.Size = size;
         dbParameter.Direction = ParameterDirection.Output;
         cmd.Parameters.Add(dbParameter);
@@ -318,7 +318,7 @@ namespace MyLib.Data {
       if (cmd != null) {
         DbParameter dbParameter = cmd.CreateParameter();
         dbParameter.DbType = dbType;
-        dbParameter.ParameterName = parameterName.Replace("@", _parameterPrefix);
+        dbParameter.ParameterName = parameterName.Replace("@", ParameterPrefix);
         dbParameter.Direction = ParameterDirection.ReturnValue;
         cmd.Parameters.Add(dbParameter);
       }
@@ -328,7 +328,7 @@ namespace MyLib.Data {
     /// 获取参数
     /// </summary>
     public DbParameter GetParameter(DbCommand cmd, string parameterName) {
-      if (cmd != null && cmd.Parameters.Count > 0) {
+      if (cmd != null && cmd.Parameters.Contains(parameterName)) {
         DbParameter dbp = cmd.Parameters[parameterName];
         return dbp;
       }
@@ -494,6 +494,11 @@ namespace MyLib.Data {
         LogCommand("ExecuteDataSet", cmd);
         throw;
       }
+      finally {
+        if (Transaction == null) {
+          CloseConnection();
+        }
+      }
     }
 
     /// <summary>
@@ -513,6 +518,11 @@ namespace MyLib.Data {
       catch {
         LogCommand("ExecuteDataTable", cmd);
         throw;
+      }
+      finally {
+        if (Transaction == null) {
+          CloseConnection();
+        }
       }
     }
 
@@ -587,10 +597,10 @@ namespace MyLib.Data {
     /// 返回请求。。
     /// </summary>
     private string GetCommandText(string commandText) {
-      if (_providerName!=null && _providerName.ToUpper().IndexOf("SQLCLIENT")>=0) {
+      if (ProviderName.ToUpper().IndexOf("SQLCLIENT")>=0) {
       }
       else {
-        commandText = commandText.Replace("@", _parameterPrefix);
+        commandText = commandText.Replace("@", ParameterPrefix);
         commandText = commandText.Replace("WITH(NOLOCK)", "");
       }
       return commandText;

@@ -94,6 +94,7 @@ namespace MyLib.Data
                         if (configstream != null)
                         {
                             sqlMap.Load(configstream);
+                            configstream.Close();
                             XmlNode sqlMaps = sqlMap.SelectSingleNode("//sqlMaps");
                             if (sqlMaps != null)
                             {
