@@ -98,15 +98,12 @@ namespace MyLib.Tests
         {
             // The process's first call is spent, so a fresh domain with the tests' config makes it.
             WriteSecondConfig(Sections + LoudCastle);
-            AppDomain domain = AppDomain.CreateDomain("first call", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                domain.DoCallBack(GreetThroughTheContainer);
-                Assert.Equal("HELLO ANN", domain.GetData("greeting"));
+                Assert.Equal("HELLO ANN", FreshDomain.Run(GreetThroughTheContainer, "greeting"));
             }
             finally
             {
-                AppDomain.Unload(domain);
                 ResetWithSecondConfig("<connectionStrings><clear /></connectionStrings>");
             }
         }

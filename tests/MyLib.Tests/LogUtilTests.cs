@@ -80,16 +80,7 @@ namespace MyLib.Tests
         public void LogsInARequestBeforeItsUserIsSet()
         {
             // A fresh domain, so that this one's System.Web keeps no request.
-            AppDomain domain = AppDomain.CreateDomain("request", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.DoCallBack(LogInARequestWithNoUser);
-                Assert.Equal(" [(null)] early", domain.GetData("message"));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            Assert.Equal(" [(null)] early", FreshDomain.Run(LogInARequestWithNoUser, "message"));
         }
 
         private static void LogInARequestWithNoUser()

@@ -46,6 +46,24 @@ namespace MyLib.Tests
         }
     }
 
+    internal static class FreshDomain
+    {
+        /// <summary>Runs the callback in a new domain with the tests' config, and returns what it stored under key.</summary>
+        public static object Run(System.CrossAppDomainDelegate callback, string key)
+        {
+            System.AppDomain domain = System.AppDomain.CreateDomain("fresh", null, System.AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(callback);
+                return domain.GetData(key);
+            }
+            finally
+            {
+                System.AppDomain.Unload(domain);
+            }
+        }
+    }
+
     internal static class TestDb
     {
         /// <summary>A fresh Person table in the default database with three rows.</summary>
