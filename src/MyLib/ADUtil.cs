@@ -53,7 +53,7 @@ namespace MyLib
 
         public static bool TryAuthenticate(string path, string userName, string password)
         {
-            bool flag = false;
+            bool authenticated = false;
 
             try
             {
@@ -64,14 +64,14 @@ namespace MyLib
                     authEntry.RefreshCache();
                 }
 
-                flag = true;
+                authenticated = true;
             }
             catch
             {
                 //Failed...
-                flag = false;
+                authenticated = false;
             }
-            return flag;
+            return authenticated;
         }
     }
 }

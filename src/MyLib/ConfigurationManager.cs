@@ -16,7 +16,7 @@ namespace MyLib {
     #region 静态变量
     static NameValueCollection _appSettings = new NameValueCollection();
 
-    static ConnectionStringSettingsCollection _conectionStrings = new ConnectionStringSettingsCollection();
+    static ConnectionStringSettingsCollection _connectionStrings = new ConnectionStringSettingsCollection();
 
     static List<IConfiguration> _list = new List<IConfiguration>();
 
@@ -39,9 +39,9 @@ namespace MyLib {
       #region 设置应用程序配置文件为默认配置
       // Source order decides precedence: the app config, then the external file, then the
       // database. The first source to supply an app setting keeps it.
-      IConfiguration _configuration = new Configuration.AppConfiguration();
+      IConfiguration configuration = new Configuration.AppConfiguration();
 
-      AddConfiguration(_configuration);
+      AddConfiguration(configuration);
       #endregion
 
       #region 增加文件配置文件
@@ -51,9 +51,9 @@ namespace MyLib {
       if (string.IsNullOrEmpty(myconfig)) {
         myconfig = @"C:\App.config";
       }
-      _configuration = new Configuration.FileConfiguration(myconfig);
+      configuration = new Configuration.FileConfiguration(myconfig);
 
-      AddConfiguration(_configuration);
+      AddConfiguration(configuration);
       #endregion
 
       #region 添加数据库配置
@@ -65,8 +65,8 @@ namespace MyLib {
         if (System.Configuration.ConfigurationManager.ConnectionStrings[database] != null) {
           connectionString = System.Configuration.ConfigurationManager.ConnectionStrings[database].ConnectionString;
           string providerName = System.Configuration.ConfigurationManager.ConnectionStrings[database].ProviderName;
-          _configuration = new Configuration.DatabaseConfiguration(connectionString, providerName);
-          AddConfiguration(_configuration);
+          configuration = new Configuration.DatabaseConfiguration(connectionString, providerName);
+          AddConfiguration(configuration);
         }
       }
       #endregion
@@ -92,7 +92,7 @@ namespace MyLib {
       // one save: one reload runs at a time.
       ClearCache();
       NameValueCollection appSettings = new NameValueCollection();
-      ConnectionStringSettingsCollection conectionStrings = new ConnectionStringSettingsCollection();
+      ConnectionStringSettingsCollection connectionStrings = new ConnectionStringSettingsCollection();
       // 依次读取各配置源
       // All sources are read before the container is built, so that it sees their current sections.
       foreach (IConfiguration root in _list) {
@@ -117,13 +117,13 @@ namespace MyLib {
           cs.Name = connection.Name;
           cs.ProviderName = connection.ProviderName;
           // As with app settings, the first source to supply a name keeps it.
-          if (conectionStrings[cs.Name] == null) {
-            conectionStrings.Add(cs);
+          if (connectionStrings[cs.Name] == null) {
+            connectionStrings.Add(cs);
           }
         }
       }
       _appSettings = appSettings;
-      _conectionStrings = conectionStrings;
+      _connectionStrings = connectionStrings;
       // Set once the settings are published: a first read on another thread until then waits for
       // this reload.
       _hasReset = true;
@@ -152,9 +152,9 @@ namespace MyLib {
         if (!_hasReset) {
           Reset();
         }
-        return ConfigurationManager._conectionStrings;
+        return ConfigurationManager._connectionStrings;
       }
-      set { ConfigurationManager._conectionStrings = value; }
+      set { ConfigurationManager._connectionStrings = value; }
     }
     #endregion
 

@@ -407,9 +407,9 @@ namespace MyLib
 
 
                 // Each row is mapped to T from the column names by ReflectUtil.Build.
-                T entiity = ReflectUtil.Build<T>(dt.Columns, dr);
+                T entity = ReflectUtil.Build<T>(dt.Columns, dr);
 
-                result.Add(entiity);
+                result.Add(entity);
 
             }
             return result;
@@ -424,8 +424,8 @@ namespace MyLib
 
             foreach (DataRow dr in dt.Rows)
             {
-                T entiity = ReflectUtil.Build<T>(dt.Columns, dr);
-                result.Add(entiity);
+                T entity = ReflectUtil.Build<T>(dt.Columns, dr);
+                result.Add(entity);
 
             }
             return result;

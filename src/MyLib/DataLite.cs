@@ -19,13 +19,13 @@ namespace MyLib
         public DataTable ExecuteDataTable(string sql)
         {
             DataTable dataTable = new DataTable();
-            string _providerName2 = _providerName;
+            string providerName = _providerName;
             // A blank provider falls back to the SQL Server client, matching DataAccess.
-            if (string.IsNullOrEmpty(_providerName2))
+            if (string.IsNullOrEmpty(providerName))
             {
-                _providerName2 = "System.Data.SqlClient";
+                providerName = "System.Data.SqlClient";
             }
-            DbProviderFactory dbProviderFactory = DbProviderFactories.GetFactory(_providerName2);
+            DbProviderFactory dbProviderFactory = DbProviderFactories.GetFactory(providerName);
             DbConnection dbConnection = dbProviderFactory.CreateConnection();
             dbConnection.ConnectionString = _connectionString;
             try

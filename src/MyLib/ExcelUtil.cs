@@ -141,10 +141,10 @@ namespace MyLib
             // A unique part keeps uploads made at the same moment apart, and the saved file always
             // ends in an Excel extension, whatever the uploaded name ends in.
             string time = DateTime.Now.ToString("yyyy-MM-dd-hhmmss") + "-" + Guid.NewGuid().ToString("N");
-            string Extension = fileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? ".xlsx" : ".xls";
+            string extension = fileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? ".xlsx" : ".xls";
             //修改文件名
             string newFileName = "";
-            newFileName = time + Extension;
+            newFileName = time + extension;
 
             //取得文件的目标路径
             string filePath = HttpContext.Current.Request.PhysicalApplicationPath + "File\\\\";

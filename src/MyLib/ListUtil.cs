@@ -38,8 +38,8 @@ namespace MyLib
             for (int i = list.Count - 1; i >= 0; i--)
             {
                 object propertyValue = typeof(T).GetProperty(propertyName).GetValue(list[i], null);
-                int lastOjbectIndex = FindIndex<T>(list, propertyName, propertyValue);
-                if (!lastOjbectIndex.Equals(i))
+                int firstIndex = FindIndex<T>(list, propertyName, propertyValue);
+                if (!firstIndex.Equals(i))
                 {
                     list.RemoveAt(i);
                 }
@@ -66,12 +66,12 @@ namespace MyLib
         #region ==== 平均值 ====
         public static decimal Average<T>(List<T> list, string propertyName) where T : class, new()
         {
-            decimal totle = Sum<T>(list, propertyName);
+            decimal total = Sum<T>(list, propertyName);
             if (list.Count > 0)
             {
-                totle = totle / list.Count;
+                total = total / list.Count;
             }
-            return totle;
+            return total;
         }
         #endregion
 
@@ -126,10 +126,10 @@ namespace MyLib
         public static void Sort<TObject, TProperty>(List<TObject> list, string propertyName, SortingDirection sortingDirection)
             where TObject : class,new()
         {
-            list.Sort((itemA, itemb) =>
+            list.Sort((itemA, itemB) =>
             {
                 TProperty propertyValueA = (TProperty)itemA.GetType().GetProperty(propertyName).GetValue(itemA, null);
-                TProperty propertyValueB = (TProperty)itemb.GetType().GetProperty(propertyName).GetValue(itemb, null);
+                TProperty propertyValueB = (TProperty)itemB.GetType().GetProperty(propertyName).GetValue(itemB, null);
                 return (int)sortingDirection * Comparer<TProperty>.Default.Compare(propertyValueA, propertyValueB);
             }
             );

@@ -147,24 +147,24 @@ namespace MyLib
         public void AddScope(string key, object startValue, object endValue)
         {
             if (IsNullOrEmpty(startValue) && IsNullOrEmpty(endValue)) return;
-            object obj = this.GetValue(startValue);
-            object obj2 = this.GetValue(endValue);
+            object start = this.GetValue(startValue);
+            object end = this.GetValue(endValue);
 
             DateTime min = DateTime.MinValue;
             DateTime max = DateTime.MinValue;
             Boolean isDateField = false;
-            if (ConvertUtil.IsDateTime(ConvertUtil.ToString(obj)))
+            if (ConvertUtil.IsDateTime(ConvertUtil.ToString(start)))
             {
-                min = ConvertUtil.ToDateTime(obj);
-                obj = new DateTime(min.Year, min.Month, min.Day, 0, 0, 0);
-                min = ConvertUtil.ToDateTime(obj);
+                min = ConvertUtil.ToDateTime(start);
+                start = new DateTime(min.Year, min.Month, min.Day, 0, 0, 0);
+                min = ConvertUtil.ToDateTime(start);
                 isDateField = true;
             }
-            if (ConvertUtil.IsDateTime(ConvertUtil.ToString(obj2)))
+            if (ConvertUtil.IsDateTime(ConvertUtil.ToString(end)))
             {
-                max = ConvertUtil.ToDateTime(obj2);
-                obj2 = new DateTime(max.Year, max.Month, max.Day, 23, 59, 59);
-                max = ConvertUtil.ToDateTime(obj2);
+                max = ConvertUtil.ToDateTime(end);
+                end = new DateTime(max.Year, max.Month, max.Day, 23, 59, 59);
+                max = ConvertUtil.ToDateTime(end);
                 isDateField = true;
             }
 
@@ -173,7 +173,7 @@ namespace MyLib
                 if (_usePara)
                 {
                     _builder.AppendFormat(" AND {0} <= @{1}", key, GetKey(key));
-                    _values.Add(obj2);
+                    _values.Add(end);
                 }
                 else
                 {
@@ -183,7 +183,7 @@ namespace MyLib
                     }
                     else
                     {
-                        _builder.AppendFormat(" AND {0} <= N'{1}' ", key, obj2);
+                        _builder.AppendFormat(" AND {0} <= N'{1}' ", key, end);
                     }
                 }
             }
@@ -192,7 +192,7 @@ namespace MyLib
                 if (this._usePara)
                 {
                     _builder.AppendFormat(" AND {0} >= @{1}", key, GetKey(key));
-                    _values.Add(obj);
+                    _values.Add(start);
                 }
                 else
                 {
@@ -202,7 +202,7 @@ namespace MyLib
                     }
                     else
                     {
-                        _builder.AppendFormat(" AND {0} >= N'{1}' ", key, obj);
+                        _builder.AppendFormat(" AND {0} >= N'{1}' ", key, start);
                     }
                 }
             }
@@ -211,8 +211,8 @@ namespace MyLib
                 if (this._usePara)
                 {
                     _builder.AppendFormat(" AND {0} BETWEEN @{1} AND @{2} ", key, GetKey(key), GetKey(key));
-                    _values.Add(obj);
-                    _values.Add(obj2);
+                    _values.Add(start);
+                    _values.Add(end);
                 }
                 else
                 {
@@ -222,7 +222,7 @@ namespace MyLib
                     }
                     else
                     {
-                        _builder.AppendFormat(" AND {0} BETWEEN N'{1}' AND N'{2}'", key, obj, obj2);
+                        _builder.AppendFormat(" AND {0} BETWEEN N'{1}' AND N'{2}'", key, start, end);
                     }
                 }
             }

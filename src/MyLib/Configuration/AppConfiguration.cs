@@ -17,7 +17,7 @@ namespace MyLib.Configuration {
 
     NameValueCollection _appSettings = new NameValueCollection();
 
-    ConnectionStringSettingsCollection _conectionStrings = new ConnectionStringSettingsCollection();
+    ConnectionStringSettingsCollection _connectionStrings = new ConnectionStringSettingsCollection();
     #endregion
 
     #region IConfiguration 成员
@@ -26,7 +26,7 @@ namespace MyLib.Configuration {
       // Takes the live framework collections rather than copies, so each reload sees the current
       // config.
       _appSettings = System.Configuration.ConfigurationManager.AppSettings;
-      _conectionStrings = System.Configuration.ConfigurationManager.ConnectionStrings;
+      _connectionStrings = System.Configuration.ConfigurationManager.ConnectionStrings;
     }
 
     public NameValueCollection AppSettings {
@@ -40,10 +40,10 @@ namespace MyLib.Configuration {
 
     public ConnectionStringSettingsCollection ConnectionStrings {
       get {
-        return _conectionStrings;
+        return _connectionStrings;
       }
       set {
-        _conectionStrings = value;
+        _connectionStrings = value;
       }
     }
 

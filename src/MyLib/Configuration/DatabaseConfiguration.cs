@@ -21,7 +21,7 @@ namespace MyLib.Configuration {
 
     NameValueCollection _appSettings = new NameValueCollection();
 
-    ConnectionStringSettingsCollection _conectionStrings = new ConnectionStringSettingsCollection();
+    ConnectionStringSettingsCollection _connectionStrings = new ConnectionStringSettingsCollection();
 
     #endregion
 
@@ -40,7 +40,7 @@ namespace MyLib.Configuration {
     /// </summary>
     public void ReadConfig() {
       _appSettings = new NameValueCollection();
-      _conectionStrings = new ConnectionStringSettingsCollection();
+      _connectionStrings = new ConnectionStringSettingsCollection();
       DataLite data = new DataLite(_connectionString, _providerName);
       DataTable table;
       DataRow row;
@@ -72,8 +72,8 @@ namespace MyLib.Configuration {
           cs.Name = ConvertUtil.ToString(row["NAME"]);
           cs.ProviderName = ConvertUtil.ToString(row["PROVIDERNAME"]);
           // Duplicate NAME rows keep the first one returned.
-          if (_conectionStrings[cs.Name] == null) {
-            _conectionStrings.Add(cs);
+          if (_connectionStrings[cs.Name] == null) {
+            _connectionStrings.Add(cs);
           }
         }
       }
@@ -93,10 +93,10 @@ namespace MyLib.Configuration {
 
     public ConnectionStringSettingsCollection ConnectionStrings {
       get {
-        return _conectionStrings;
+        return _connectionStrings;
       }
       set {
-        _conectionStrings = value;
+        _connectionStrings = value;
       }
     }
 

@@ -31,7 +31,7 @@ namespace MyLib.Configuration {
 
     NameValueCollection _appSettings = new NameValueCollection();
 
-    ConnectionStringSettingsCollection _conectionStrings = new ConnectionStringSettingsCollection();
+    ConnectionStringSettingsCollection _connectionStrings = new ConnectionStringSettingsCollection();
 
     /// <summary>
     /// 增加文件配置文件
@@ -48,7 +48,7 @@ namespace MyLib.Configuration {
         return;
       AddWatch();
       _appSettings = new NameValueCollection();
-      _conectionStrings = new ConnectionStringSettingsCollection();
+      _connectionStrings = new ConnectionStringSettingsCollection();
       System.Configuration.ExeConfigurationFileMap exeConfigurationFileMap = new System.Configuration.ExeConfigurationFileMap();
       exeConfigurationFileMap.ExeConfigFilename = _fileName;
       _conf = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(exeConfigurationFileMap, ConfigurationUserLevel.None);
@@ -57,7 +57,7 @@ namespace MyLib.Configuration {
           _appSettings.Add(element.Key, element.Value);
         }
         // Uses the file's collection directly rather than a copy.
-        _conectionStrings = _conf.ConnectionStrings.ConnectionStrings;
+        _connectionStrings = _conf.ConnectionStrings.ConnectionStrings;
       }
     }
 
@@ -100,10 +100,10 @@ namespace MyLib.Configuration {
 
     public ConnectionStringSettingsCollection ConnectionStrings {
       get {
-        return _conectionStrings;
+        return _connectionStrings;
       }
       set {
-        _conectionStrings = value;
+        _connectionStrings = value;
       }
     }
 

@@ -10,26 +10,26 @@ namespace MyLib.Data
     /// </summary>
     public class MappingField
     {
-        private string _SourceField;//源实体的字段
+        private string _sourceField;//源实体的字段
         private string _destinationField;//目标实体的字段
         private bool _insertOnly;//表示该字段只第一次插入，以后不再修改
         private object _value = null; //如果值为空或为null，则表示这个值定义没有用 
         /// <summary>
         /// The default DbType applies only to fields built without an explicit type.
         /// </summary>
-        private DbType _DbType = DbType.String;
+        private DbType _dbType = DbType.String;
 
         public MappingField()
         {
         }
         public MappingField(string field)
         {
-            _SourceField = field;
+            _sourceField = field;
             _destinationField = field;
         }
         public MappingField(string destinationField, string sourceField)
         {
-            _SourceField = sourceField;
+            _sourceField = sourceField;
             _destinationField = destinationField;
         }
 
@@ -39,14 +39,14 @@ namespace MyLib.Data
         public MappingField(string destinationField, DbType dbType, object value)
         {
             _destinationField = destinationField;
-            _DbType = dbType;
+            _dbType = dbType;
             _value = value;
         }
 
         public MappingField(string destinationField, DbType dbType, object value, bool insertOnly)
         {
             _destinationField = destinationField;
-            _DbType = dbType;
+            _dbType = dbType;
             _value = value;
 
             _insertOnly = insertOnly;
@@ -55,7 +55,7 @@ namespace MyLib.Data
 
         public MappingField(string destinationField, string sourceField, bool insertOnly)
         {
-            _SourceField = sourceField;
+            _sourceField = sourceField;
             _destinationField = destinationField;
 
             _insertOnly = insertOnly;
@@ -67,11 +67,11 @@ namespace MyLib.Data
         {
             get
             {
-                return _SourceField;
+                return _sourceField;
             }
             set
             {
-                _SourceField = value;
+                _sourceField = value;
             }
         }
 
@@ -116,12 +116,12 @@ namespace MyLib.Data
         {
             get
             {
-                return this._DbType;
+                return this._dbType;
 
             }
             set
             {
-                this._DbType = value;
+                this._dbType = value;
             }
         }
 

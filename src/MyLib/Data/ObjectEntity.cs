@@ -39,8 +39,8 @@ namespace MyLib.Data
         {
             List<MappingField> fields = new List<MappingField>();
 
-            PropertyInfo[] propertys = typeof(T).GetProperties();
-            foreach (PropertyInfo pi in propertys)
+            PropertyInfo[] properties = typeof(T).GetProperties();
+            foreach (PropertyInfo pi in properties)
             {
                 fields.Add(new MappingField(pi.Name));
             }

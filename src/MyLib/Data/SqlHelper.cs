@@ -286,8 +286,8 @@ namespace MyLib.Data {
     private List<string> ParseParameters(string sql) {
       List<string> list = new List<string>();
       Regex regex = new Regex(@"[^@@](?<p>@\w+)");
-      MatchCollection mmm = regex.Matches(sql + " ");
-      foreach (Match item in mmm) {
+      MatchCollection matches = regex.Matches(sql + " ");
+      foreach (Match item in matches) {
         string p = item.Groups["p"].Value;
         if (!list.Contains(p)) {
           list.Add(p);

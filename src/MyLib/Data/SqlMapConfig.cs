@@ -148,11 +148,11 @@ namespace MyLib.Data
         }
         public static ISqlMapper GetSqlMapper(string connectionString, string providerName)
         {
-            NameValueCollection PropertiesCollection = new NameValueCollection();
-            PropertiesCollection.Add("providerName", providerName);
-            PropertiesCollection.Add("connectionString", connectionString);
+            NameValueCollection properties = new NameValueCollection();
+            properties.Add("providerName", providerName);
+            properties.Add("connectionString", connectionString);
             DomSqlMapBuilder builder = new DomSqlMapBuilder();
-            builder.Properties = PropertiesCollection;
+            builder.Properties = properties;
             XmlDocument config = new XmlDocument();
             config.XmlResolver = null;
             // The config is rebuilt from the files on every call, so each new mapper sees the
