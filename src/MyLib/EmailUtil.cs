@@ -92,7 +92,6 @@ namespace MyLib
                 }
                 catch (Exception ex)
                 {
-                    string msg = ex.Message;
                     LogUtil.Error(ex);
                     return false;
                 }

@@ -143,8 +143,7 @@ namespace MyLib
             string time = DateTime.Now.ToString("yyyy-MM-dd-hhmmss") + "-" + Guid.NewGuid().ToString("N");
             string extension = fileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? ".xlsx" : ".xls";
             //修改文件名
-            string newFileName = "";
-            newFileName = time + extension;
+            string newFileName = time + extension;
 
             //取得文件的目标路径
             string filePath = HttpContext.Current.Request.PhysicalApplicationPath + "File\\\\";
@@ -245,7 +244,6 @@ namespace MyLib
                 if (string.IsNullOrEmpty(sql))
                 {
                     DataTable schemaTable = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, null);
-                    int rows = schemaTable.Rows.Count;
                     for (int i = 0; i < schemaTable.Rows.Count; i++)
                     {
                         //表名

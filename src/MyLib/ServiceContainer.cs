@@ -172,8 +172,7 @@ namespace MyLib
         public T GetService<T>(string id)  where T : class
         {
 
-            T t;
-            t = default(T);
+            T t = default(T);
             if (id == null || id == "")
             {
                 // The null check lets the child container serve types that the parent does not

@@ -55,7 +55,7 @@ namespace MyLib
             //遍历执行完,key不会 +1;;如果存在追加次数继续查找
             while (_para.Contains(key))
             {
-                key = key.Substring(0, key.Length - 1) + (ConvertUtil.ToInt32(ConvertUtil.ToInt32(StringUtil.Right(key, 1)) + 1)).ToString();
+                key = key.Substring(0, key.Length - 1) + (ConvertUtil.ToInt32(StringUtil.Right(key, 1)) + 1).ToString();
                 //If ID1 is free, return
                 if (!_para.Contains(key))
                 {
@@ -125,7 +125,6 @@ namespace MyLib
 
             String str = "";
 
-            int i = 0;
             foreach (object obj in collections)
             {
                 if (this._usePara)
@@ -138,7 +137,6 @@ namespace MyLib
                     //AND ID IN ('1','2','3','4','5','6','7')
                     str += ",N'" + this.GetValue(obj) + "'";
                 }
-                i++;
             }
             str = str.TrimStart(',');
             _builder.AppendFormat(" AND {0} in ({1})", key, str);

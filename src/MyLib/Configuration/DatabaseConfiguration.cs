@@ -43,14 +43,12 @@ namespace MyLib.Configuration {
       _connectionStrings = new ConnectionStringSettingsCollection();
       DataLite data = new DataLite(_connectionString, _providerName);
       DataTable table;
-      DataRow row;
       string name;
 
       #region 取应用程序配置
       try {
         table = data.ExecuteDataTable("SELECT NAME,VALUE FROM COM_APPSETTINGS");
-        foreach (DataRow rows in table.Rows) {
-          row = (DataRow)rows;
+        foreach (DataRow row in table.Rows) {
           name = ConvertUtil.ToString(row["NAME"]);
           // Duplicate NAME rows keep the first one returned.
           if (_appSettings.GetValues(name) == null || _appSettings.GetValues(name).Length == 0) {
@@ -65,8 +63,7 @@ namespace MyLib.Configuration {
       #region 增加连接字符串配置
       try {
         table = data.ExecuteDataTable("SELECT * FROM COM_CONNECTIONSTRINGS");
-        foreach (DataRow rows in table.Rows) {
-          row = (DataRow)rows;
+        foreach (DataRow row in table.Rows) {
           ConnectionStringSettings cs = new ConnectionStringSettings();
           cs.ConnectionString = ConvertUtil.ToString(row["CONNECTIONSTRING"]);
           cs.Name = ConvertUtil.ToString(row["NAME"]);
@@ -116,8 +113,7 @@ namespace MyLib.Configuration {
             xdoc.LoadXml(xml);
             XmlNode xnode = xdoc.SelectSingleNode("//component");
             if (xnode != null) {
-              Type typeService;
-              typeService = Type.GetType((xnode.Attributes["service"] ?? xnode.Attributes["type"]).InnerText);
+              Type typeService = Type.GetType((xnode.Attributes["service"] ?? xnode.Attributes["type"]).InnerText);
               if (typeService == null)
                 continue;
               typeService = Type.GetType(xnode.Attributes["type"].InnerText);
@@ -132,8 +128,7 @@ namespace MyLib.Configuration {
             if (xnode != null) {
               string uristr = xnode.Attributes["uri"].InnerText;
               uristr = uristr.Replace("assembly://", "");
-              Type typeService;
-              typeService = Type.GetType(uristr.Split('/')[0]);
+              Type typeService = Type.GetType(uristr.Split('/')[0]);
               if (typeService == null) {
                 continue;
               }

@@ -35,8 +35,7 @@ namespace MyLib.Data
         {
             List<MappingField> fields = new List<MappingField>();
 
-            DataRow dataDataRow = this.InnerDataRow;
-            foreach (DataColumn dc in dataDataRow.Table.Columns)
+            foreach (DataColumn dc in this.InnerDataRow.Table.Columns)
             {
                 fields.Add(new MappingField(dc.ColumnName));
             }
@@ -45,20 +44,17 @@ namespace MyLib.Data
 
         public object GetObjectValue(string fieldName)
         {
-            DataRow dataDataRow = this.InnerDataRow;
-
-            object result = dataDataRow[fieldName];
+            object result = this.InnerDataRow[fieldName];
             // The raw cell value is converted according to the column's .NET type before it is
             // returned.
-            result = ConvertUtil.ToDbValue(dataDataRow.Table.Columns[fieldName].DataType, result);
+            result = ConvertUtil.ToDbValue(this.InnerDataRow.Table.Columns[fieldName].DataType, result);
 
             return result;
         }
 
         public DbType GetDbType(string fieldName)
         {
-            DataRow dataDataRow = this.InnerDataRow;
-            DataColumn dc = dataDataRow.Table.Columns[fieldName];
+            DataColumn dc = this.InnerDataRow.Table.Columns[fieldName];
             return ConvertUtil.ToDbType(dc.DataType);
         }
 
