@@ -12,7 +12,7 @@ namespace MyLib
 {
     public class ExcelUtil
     {
-        private const string connStr = @"Provider={0};Data Source='{1}';Extended Properties='Excel {2};HER=YES;IMEX=1'";
+        private const string connStr = @"Provider={0};Data Source='{1}';Extended Properties='Excel {2};HDR=YES;IMEX=1'";
         public ExcelUtil()
         {
         }
@@ -225,11 +225,11 @@ namespace MyLib
             string connStr = "";
             if (filePath.IndexOf(".xlsx") > 0)
             {
-                connStr = "Provider=Microsoft.Ace.OleDb.12.0;data source=" + filePath + ";Extended Properties='Excel 12.0;HER=YES;IMEX=1'";
+                connStr = "Provider=Microsoft.Ace.OleDb.12.0;data source=" + filePath + ";Extended Properties='Excel 12.0;HDR=YES;IMEX=1'";
             }
             else
             {
-                connStr = "Provider=Microsoft.Jet.OleDb.4.0;data source=" + filePath + ";Extended Properties='Excel 8.0;HER=YES;IMEX=1'";
+                connStr = "Provider=Microsoft.Jet.OleDb.4.0;data source=" + filePath + ";Extended Properties='Excel 8.0;HDR=YES;IMEX=1'";
             }
 
             OleDbConnection conn = null;
