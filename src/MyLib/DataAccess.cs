@@ -564,8 +564,8 @@ namespace MyLib
         public void InsertEntity(string destinationTable, IMappingEntity sourceEntity,List<MappingField> fields)
         {
             string sql = "";
-            StringBuilder sb1 = new StringBuilder();
-            StringBuilder sb2 = new StringBuilder();
+            StringBuilder columns = new StringBuilder();
+            StringBuilder placeholders = new StringBuilder();
             sql = @"insert into {0}({1}) values({2});";
 
             if (fields == null)
@@ -577,8 +577,8 @@ namespace MyLib
             {
                 // Each column and placeholder gets a trailing comma, which TrimEnd removes after
                 // the loop. With two fields the result is " a, b" and " @a, @b".
-                sb1.AppendFormat(" {0},", mf.DestinationField);
-                sb2.AppendFormat(" @{0},", mf.DestinationField);
+                columns.AppendFormat(" {0},", mf.DestinationField);
+                placeholders.AppendFormat(" @{0},", mf.DestinationField);
                 if (mf.Value != null)
                 {
                     AddInParameter(cmd, "@" + mf.DestinationField, mf.DbType, ConvertUtil.ToDbValue(mf.DbType, mf.Value));
@@ -591,7 +591,7 @@ namespace MyLib
 
                 }
             }
-            sql = string.Format(sql, destinationTable, sb1.ToString().TrimEnd(','), sb2.ToString().TrimEnd(','));
+            sql = string.Format(sql, destinationTable, columns.ToString().TrimEnd(','), placeholders.ToString().TrimEnd(','));
 
             cmd.CommandText = sql;
             this.ExecuteNonQuery(cmd);

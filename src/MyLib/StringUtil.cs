@@ -77,19 +77,19 @@ namespace MyLib
 
         public static void CopyStream(Stream from, Stream to, Byte[] buffer)
         {
-            bool flag = true;
+            bool reading = true;
 
-            while (flag)
+            while (reading)
             {
-                Int32 rep = from.Read(buffer, 0, buffer.Length);
-                if (rep > 0)
+                Int32 count = from.Read(buffer, 0, buffer.Length);
+                if (count > 0)
                 {
-                    to.Write(buffer, 0, rep);
+                    to.Write(buffer, 0, count);
                 }
                 else
                 {
                     to.Flush();
-                    flag = false;
+                    reading = false;
                 }
             }
         }
