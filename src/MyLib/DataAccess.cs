@@ -352,7 +352,7 @@ namespace MyLib
 
         /// <summary>
         /// Returns the prepared SQL text without running it. It opens a session when none is
-        /// started and closes that session again.
+        /// started and closes that session again, like GetDataSet, also when preparing fails.
         /// </summary>
         public string GetSqlString(string statementName, object paramObject)
         {
@@ -364,12 +364,18 @@ namespace MyLib
                 sqlMapper.OpenConnection();
             }
 
-            IBatisNet.DataMapper.Scope.RequestScope scope = mappedStatement.Statement.Sql.GetRequestScope(mappedStatement, paramObject, sqlMapper.LocalSession);
-            if (isSessionLocal)
+            try
             {
-                sqlMapper.CloseConnection();
+                IBatisNet.DataMapper.Scope.RequestScope scope = mappedStatement.Statement.Sql.GetRequestScope(mappedStatement, paramObject, sqlMapper.LocalSession);
+                return scope.PreparedStatement.PreparedSql;
             }
-            return scope.PreparedStatement.PreparedSql;
+            finally
+            {
+                if (isSessionLocal)
+                {
+                    sqlMapper.CloseConnection();
+                }
+            }
         }
 
         public T ExecuteEntity<T>(string commandText)
